@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGame.App.Manager;
-using UnityGame.App.Parts;
 using UniRx;
 using UnityGame.Core;
 using System;

@@ -26,7 +26,7 @@ namespace UnityGame.Utility
         /// <summary>
         /// Outside a room this gives 1; an ID not in the room gives 0.
         /// </summary>
-        public static int OwnerID( int ownwerId )
+        public static int OwnerID( this int ownwerId )
         {
             int result = 1;
             if( PhotonNetwork.inRoom )

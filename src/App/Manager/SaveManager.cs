@@ -52,13 +52,13 @@ namespace UnityGame.App.Manager
 			}
 
 			//エラー対応
-			if (Game.Avatar == null || Game.Avatar.Ids[(int)AvatarData.AvatarKind.Body] == 0)
+			if (Game.Avatar == null || Game.Avatar.Ids[(int)Data.AvatarParts.Character] == 0)
 			{
 				Game.Avatar = new AvatarData();
-				Game.Avatar.Ids[(int)AvatarData.AvatarKind.Body] = 1;
-				Game.Avatar.Ids[(int)AvatarData.AvatarKind.Eye] = 1;
-				Game.Avatar.Ids[(int)AvatarData.AvatarKind.Cloth] = 0;
-				Game.Avatar.Ids[(int)AvatarData.AvatarKind.Hair] = 1;
+				Game.Avatar.Ids[(int)Data.AvatarParts.Character] = 1;
+				Game.Avatar.Ids[(int)Data.AvatarParts.Weapon] = 1;
+				Game.Avatar.Ids[(int)Data.AvatarParts.OptionFace] = 0;
+				Game.Avatar.Ids[(int)Data.AvatarParts.OptionBody] = 1;
 			}
 
 			//ローカル更新

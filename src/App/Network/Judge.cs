@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityGame.App.Action;
-using UnityGame.App.Object.Character;
 using UnityGame.Core;
 using UnityGame.Utility;
 using PhotonRx;

@@ -9,10 +9,8 @@ using UnityGame.Develop;
 using UnityGame.Utility;
 using UniRx;
 using UniRx.Triggers;
-using UnityGame.Component;
 using UnityGame.App.Action;
 using UnityGame.App.Manager;
-using UnityGame.Player;
 using Logger = UnityGame.Develop.Logger;
 
 namespace UnityGame.App.Network {

@@ -258,7 +258,7 @@ namespace UnityGame.App.Presenter
 
 						// Adding idx gives each hand its own sort value, so the two hands layer in
 						// a fixed order.
-						this._Hands[idx] = create(sprite, UnityGame.Data.Sort.Type.Hand + idx);
+						this._Hands[idx] = create(sprite, UnityGame.Data.Sort.Type.HandR + idx);
 						this._Hands[idx].name = ((AvatarKind)((int)AvatarKind.Hand1 + idx)).ToString();
 
 						var offset = this.HandsOffset[idx];
@@ -458,8 +458,26 @@ namespace UnityGame.App.Presenter
 			audio.Play();
 		}
 
+		/// <summary>
+		/// Makes the part's effect from its PrefabAvatar's prefab, once per kind: Default sits on
+		/// the part's object, Battle on the avatar's root (the battle poses turn and flip the part
+		/// objects). A new kind replaces the old effect and keeps its shown or hidden state.
+		/// </summary>
 		public void CreateEffect(PrefabAvatar.EffectType et, AvatarParts ap)
 		{
+			var apd = this._AvatarPartsData[(int)ap];
+			var prefab = apd?.PrefabAvatar?.Prefab;
+			if (prefab == null) return;
+			if (apd.Effect != null && apd.EffectType == et) return;
+
+			var active = apd.Effect == null || apd.Effect.activeSelf;
+			UnityEngine.Object.Destroy(apd.Effect);
+
+			var parent = et == PrefabAvatar.EffectType.Default && apd.Objects.Count > 0 ? apd.Objects[0].transform : this._Parent;
+			apd.Effect = UnityEngine.Object.Instantiate(prefab, parent);
+			apd.Effect.SetActive(active);
+			apd.EffectType = et;
+			this.SetupSprite(apd.Effect);
 		}
 
 		public void SetActiveEffect(bool active)

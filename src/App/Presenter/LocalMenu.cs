@@ -8,7 +8,6 @@ using UnityGame.Core;
 using UnityGame.Core.UI;
 using UnityGame.App.Network;
 using UniRx;
-using UnityGame.App.Parts;
 using UnityEngine.UI;
 using UnityGame.Ad;
 
@@ -43,7 +42,7 @@ namespace UnityGame.App.Presenter
                 .DelayFrame(1)
                 .Subscribe(_ =>
                 {
-                    UnityGame.Core.Singleton<SceneManager>.Instance.Change(nameof(Top));
+                    UnityGame.Core.Singleton<SceneManager>.Instance.Change(nameof(Top), false);
                     PlaySeDecide();
                 });
 

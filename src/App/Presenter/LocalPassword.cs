@@ -7,7 +7,6 @@ using UnityGame.Core;
 using UnityGame.Core.UI;
 using UnityGame.App.Network;
 using UniRx;
-using UnityGame.App.Parts;
 using UnityEngine.UI;
 
 namespace UnityGame.App.Presenter
@@ -55,7 +54,7 @@ namespace UnityGame.App.Presenter
                 // The password is saved to disk and handed to Config before the scene change, so
                 // the lobby sees it.
                 Config.SetLocal(save.Game.LocalBattle.Password);
-                Singleton<SceneManager>.Instance.Change(nameof(Lobby), true, new SceneParam() { ConnectType = ConnectType.Leader });
+                Singleton<SceneManager>.Instance.Change(nameof(Scene.Lobby), true, new Scene.Local.SceneParam() { ConnectType = ConnectType.Leader });
             });
         }
     }

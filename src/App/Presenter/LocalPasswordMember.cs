@@ -7,7 +7,6 @@ using UnityGame.Core;
 using UnityGame.Core.UI;
 using UnityGame.App.Network;
 using UniRx;
-using UnityGame.App.Parts;
 using UnityEngine.UI;
 
 namespace UnityGame.App.Presenter
@@ -48,7 +47,7 @@ namespace UnityGame.App.Presenter
                 save.Save();
                 Config.SetLocal(save.Game.LocalBattle.Password);
                 // Joins the lobby as a member using the shared password saved just before.
-                Singleton<SceneManager>.Instance.Change(nameof(Lobby), true, new SceneParam() { ConnectType = ConnectType.Member });
+                Singleton<SceneManager>.Instance.Change(nameof(Scene.Lobby), true, new Scene.Local.SceneParam() { ConnectType = ConnectType.Member });
             });
         }
     }

@@ -7,7 +7,6 @@ using UnityGame.Utility;
 using UniRx;
 using UnityEngine.UI;
 using System.Linq;
-using UnityGame.App.Data;
 using UnityGame.Core;
 using UnityGame.App.Action;
 

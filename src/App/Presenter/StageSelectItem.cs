@@ -52,9 +52,9 @@ namespace UnityGame.App.Presenter
                     {
                         // 要解放チェック.
                         var prefabAvatar = x.GetComponent<PrefabAvatar>();
-                        // A stage counts as released when its release type is PrimaryKey or the
+                        // A stage counts as released when its release type is Free or the
                         // save holds a Stage release id with this number.
-                        var isRelease = (StageData.ReleaseData.Type == ReleaseData.TypeId.PrimaryKey)
+                        var isRelease = (StageData.ReleaseData.Type == ReleaseData.ReleaseType.Free)
                             || save.Any(y => 
                                     (y.Category == ReleaseId.CategoryId.Stage)
                                         && (y.Id == StageData.No));

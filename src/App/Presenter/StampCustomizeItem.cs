@@ -58,7 +58,7 @@ namespace UnityGame.App.Presenter
         /// <summary>
         /// 解放データ取得.
         /// </summary>
-        protected override Data.ReleaseData GetReleaseData()
+        protected override ReleaseData GetReleaseData()
         {
             return StampData.ReleaseData;
         }

@@ -41,9 +41,9 @@ namespace UnityGame.App.Presenter
                 .Subscribe(x => 
                     {
                         var prefabAvatar = x.GetComponent<PrefabAvatar>();
-                        // A stamp counts as released when its release type is PrimaryKey or the
+                        // A stamp counts as released when its release type is Free or the
                         // save holds a Stamp release id with this number.
-                        var isRelease = (StampData.ReleaseData.Type == ReleaseData.TypeId.PrimaryKey)
+                        var isRelease = (StampData.ReleaseData.Type == ReleaseData.ReleaseType.Free)
                             || save.Any(y => 
                                     (y.Category == ReleaseId.CategoryId.Stamp)
                                         && (y.Id == StampData.No));

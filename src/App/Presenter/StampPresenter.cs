@@ -52,10 +52,10 @@ namespace UnityGame.App.Presenter
             StampItem selecting = null;
             var selected = -1;
 
-            // Only stamps that are released, by PrimaryKey type or a saved Stamp id, are listed in
+            // Only stamps that are released, by Free type or a saved Stamp id, are listed in
             // horizontal mode.
             _DataStamp.StampData
-                .Where(x => (x.ReleaseData.Type == ReleaseData.TypeId.PrimaryKey)
+                .Where(x => (x.ReleaseData.Type == ReleaseData.ReleaseType.Free)
                         || save.ReleaseIds.Any(y => 
                                 (y.Category == ReleaseId.CategoryId.Stamp) 
                                     && (y.Id == x.No)))
@@ -113,7 +113,7 @@ namespace UnityGame.App.Presenter
                     // currently selected stamp.
                     UpdateDecideButton(data.ReleaseData, data.No, selecting.StampData.No);
 
-                    var isRelease = (data.ReleaseData.Type == ReleaseData.TypeId.PrimaryKey)
+                    var isRelease = (data.ReleaseData.Type == ReleaseData.ReleaseType.Free)
                         || save.ReleaseIds.Any(x => 
                                 (x.Category == GetCategory()) 
                                     && (x.Id == data.No));

@@ -1,4 +1,8 @@
+using UniRx;
+using UnityEngine;
 using UnityGame.App.Manager;
+using UnityGame.App.Network;
+using BattleLog = UnityGame.App.Action.BattleLog;
 
 namespace UnityGame.App.Scene
 {
@@ -14,6 +18,16 @@ namespace UnityGame.App.Scene
 		{
 			// The banner is hidden during play.
 			Ad.AdBanner.Hide();
+
+			// The match end: this player's placing goes into the battle log, and once the winner is
+			// declared the room is left and Awards fades in over the stage.
+			Judge judge = GameObject.FindGameObjectWithTag("Judge").GetComponent<Judge>();
+			judge.StreamRank.Where(x => x > 0).Subscribe(x => BattleLog.Ranking = x).AddTo(this);
+			judge.StreamExit.First().Subscribe(_ =>
+			{
+				if (PhotonNetwork.inRoom) { PhotonNetwork.LeaveRoom(); }
+				SceneManager.Instance.Change(typeof(Awards).Name, true, null, 0.5f);
+			}).AddTo(this);
 		}
 	}
 }

@@ -64,7 +64,7 @@ namespace UnityGame.App.Scene
 			stream.Where(_ => save.Config.IsTutorial)
 				.Subscribe(_ => transitionBattleLobby(0.25f));
 
-		var avatar = new UnityGame.App.Presenter.Avatar(_DataAvatar, _Avatar);
+		var avatar = new UnityGame.App.Presenter.Avatar(_DataAvatar, _Avatar, 1f);
 		avatar.Load(SaveManager.Instance.Game.Avatar);
 		// Reloads the avatar whenever it is re-enabled, so changes made on other screens show up.
 		_Avatar

@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -6,11 +7,9 @@ using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using UnityGame.Actor;
 using UnityGame.App.Action;
 using UnityGame.App.Action.Player;
 using UnityGame.App.Manager;
-using UnityGame.App.Domain;
 using UnityGame.Core;
 using UnityGame.Utility;
 using UnityGame.Ad;
@@ -24,7 +23,7 @@ namespace UnityGame.App.Scene
 public class Tutorial : Base
 {
 	[SerializeField]
-	private Animator _AnimatorCursor = null;
+	private UnityEngine.Animator _AnimatorCursor = null;
 	[SerializeField]
 	private GameObject[] _Blocks1 = null;
 	[SerializeField]
@@ -57,8 +56,8 @@ public class Tutorial : Base
 		var streamCollision = player.OnTriggerEnterAsObservable();
 		var streamMover = player.GetComponent<IMover>().OnSpeed();
 
-		var idAnimDir = Animator.StringToHash("Dir");
-		var idAnimOn = Animator.StringToHash("On");
+		var idAnimDir = UnityEngine.Animator.StringToHash("Dir");
+		var idAnimOn = UnityEngine.Animator.StringToHash("On");
 
 		_AnimatorCursor.gameObject.SetActive(true);
 		FadeManager.Instance.BlackIn(0.5f);

@@ -4,7 +4,6 @@ using UniRx.Triggers;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UnityGame.Utility.Extension;
 
 namespace UnityGame.Core.UI
 {

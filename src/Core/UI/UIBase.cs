@@ -1,10 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using UnityGame.Core.Singleton;
 using UnityGame.Utility;
-using UnityGame.Utility.Extension;
 using UnityGame.Data;
-using UnityGame.Sound;
 using UniRx;
 using UniRx.Triggers;
 using System;

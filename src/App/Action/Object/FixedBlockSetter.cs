@@ -35,7 +35,7 @@ namespace UnityGame.App.Action.Object
             var index = 0;
             Enumerable.Range(0, floor.Value.Count).ToList().ForEach(y =>
             {
-                Enumerable.Range(0, floor.Value[y].Value.Count).Where(x => floor.Value[y].Value[x] == (int)FloorData.FloorType.Block).ToList().ForEach(x =>
+                Enumerable.Range(0, floor.Value[y].Value.Count).Where(x => floor.Value[y].Value[x] == (int)FloorData.FloorNo.FixedBlock).ToList().ForEach(x =>
                     {
                         var block = blocks[index++];
                         block.SetActive(true);

@@ -73,6 +73,8 @@ namespace UnityGame.App.Action.Object
                     X = data.StageBasic.W-1,Z=data.StageBasic.H-1,Rno=2,MinX=1,MinZ=0,MaxX=data.StageBasic.W,MaxZ=data.StageBasic.H-1
                 }
             };
+            // Cells already filled, so that neither cursor fills one twice or stops on one.
+            var filled = new System.Collections.Generic.HashSet<(int, int)>();
             UnityEngine.Events.UnityAction<SetData, bool> next = (d, init) =>
             {
                 // On the first call a cursor that already sits on a sudden-death cell stays there.
@@ -135,7 +137,7 @@ namespace UnityGame.App.Action.Object
 
                             break;
                     }
-                    if (FloorData.IsSuddenDeath(data.Floor.GetNo(d.X, d.Z)))
+                    if (FloorData.IsSuddenDeath(data.Floor.GetNo(d.X, d.Z)) && !filled.Contains((d.X, d.Z)))
                     {
                         break;
                     }
@@ -153,8 +155,11 @@ namespace UnityGame.App.Action.Object
                     // blocks than the count allows.
                     if (floorNum > 0 && FloorData.IsSuddenDeath(data.Floor.GetNo(d.X, d.Z)))
                     {
-                        Instantiate(_FixedBlock, new Vector3(d.X, 0, d.Z), Quaternion.identity, transform);
-                        --floorNum;
+                        if (filled.Add((d.X, d.Z)))
+                        {
+                            Instantiate(_FixedBlock, new Vector3(d.X, 0, d.Z), Quaternion.identity, transform);
+                            --floorNum;
+                        }
                         next.Invoke(d, false);
                     }
                 });

@@ -37,8 +37,8 @@ namespace UnityGame.App.Action.Object
             new Vector3(-1, 0, 0),
         };
         /// <summary>
-        /// Returns a random neighbouring direction that is valid on the floor. Because Vector3 is a
-        /// struct, an empty result gives Vector3.zero, not null.
+        /// Returns a random neighbouring direction that is valid on the floor, or null when there is
+        /// none.
         /// </summary>
         public Vector3? GetValidDir()
         {
@@ -48,7 +48,7 @@ namespace UnityGame.App.Action.Object
                 var random = new System.Random();
                 var nX = Mathf.FloorToInt(transform.position.x);
                 var nY = Mathf.FloorToInt(transform.position.z);
-                return CheckOffset.Where(x => floorData.IsValid(nX + (int)x.x, nY + (int)x.z)).OrderBy(_ => random.Next()).FirstOrDefault();
+                return CheckOffset.Where(x => floorData.IsValid(nX + (int)x.x, nY + (int)x.z)).OrderBy(_ => random.Next()).Select(x => (Vector3?)x).FirstOrDefault();
             }
             return null;
         }

@@ -55,7 +55,7 @@ namespace UnityGame.App.Action.Player {
 						Observable.ReturnUnit()
 							.DelayFrame(1)
 							.Subscribe(__ => {
-								GetComponentsInChildren<Animator>().ToList().ForEach(y => {
+								GetComponentsInChildren<UnityEngine.Animator>().ToList().ForEach(y => {
 									y.Rebind();
 								});
 							});
@@ -234,7 +234,7 @@ namespace UnityGame.App.Action.Player {
 				.First(_ => !Core.Singleton<FadeManager>.Instance.IsFading)
 				.Subscribe(_ => {
 					_AvatarRoot.gameObject.SetActive(true);
-					_AvatarRoot.GetComponent<Animator>().SetTrigger("IsAppear");
+					_AvatarRoot.GetComponent<UnityEngine.Animator>().SetTrigger("IsAppear");
 				});
 		}
 

@@ -54,14 +54,14 @@ namespace UnityGame.App.Action.Player
                                     .DelayFrame(1)
                                     .Subscribe
                                         (
-                                            __ => GetComponentsInChildren<Animator>()
+                                            __ => GetComponentsInChildren<UnityEngine.Animator>()
                                                 .ToList()
                                                 .ForEach( y => { y.Rebind(); } )
                                         );
                            }
                       );
             // The avatar is handed to the Provider so OnHit can play its sound on defeat.
-            GetComponent<Player.Provider>().Avatar = avatar;
+            GetComponent<Provider>().Avatar = avatar;
 
             // 当たり判定の回転をアバターの回転に合わせる
             var provider = GetComponent<Provider>();
@@ -91,14 +91,14 @@ namespace UnityGame.App.Action.Player
                             _ =>
                             {
                                 // プレイヤーのワールド座標をスクリーン座標に変換
-                                var viewportPos = RectTransformUtility.WorldToScreenPoint(Camera.main, transform.position );
+                                var viewportPos = RectTransformUtility.WorldToScreenPoint(UnityEngine.Camera.main, transform.position );
 
                                 // スクリーン座標をCanvasのローカル座標に変換
                                 RectTransformUtility.ScreenPointToLocalPointInRectangle
                                                 (
                                                     canvasRect,
                                                     viewportPos,
-                                                    Camera.main,
+                                                    UnityEngine.Camera.main,
                                                     out viewportPos
                                                 );
                                 // プレイヤーの頭付近に表示
@@ -153,14 +153,14 @@ namespace UnityGame.App.Action.Player
                 Manager.SoundManager.Instance?.PlaySe( Manager.SoundManager.Se.Kill );
 
                 // アバターのSE再生
-                GetComponent<Player.Provider>().Avatar?.PlaySe();
+                GetComponent<Provider>().Avatar?.PlaySe();
             }
             else
             {
                 // ヒットマーカー
                 var attacker_ = param.Attacker.position + param.Attacker.rotation * new Vector3( 0f, 0f, -0.3f );
                 // The marker is placed 0.3 units behind the attacker along its own facing.
-                var obj = App.Manager.EffectManager.Instance.Activate( Manager.EffectType.PlayerHit, attacker_ );
+                var obj = App.Manager.EffectManager.Instance.Activate( Manager.EffectType.PlayerHit, attacker_, Quaternion.identity );
                 var particle = obj.GetComponentInChildren<ParticleSystem>();
                 var main = particle.main;
                 // Converts degrees to radians for the particle start rotation, adding 270 degrees

@@ -275,7 +275,7 @@ namespace UnityGame.App.Action.Player
                                 .Where(x => x.Direction == dt)
                                 .Where(x => x.Index == index2)
                                 .Select(x => x.SortingType)
-                                .DefaultIfEmpty(dt == DirectionType.Forward ? Sort.Type.ClothF : Sort.Type.OptionFaceB)
+                                .DefaultIfEmpty(dt == DirectionType.Forward ? Sort.Type.HeadF : Sort.Type.HeadB)
                                 .First());
 
                         avatar.OptionFace.transform.localScale = AvatarUtil.GetScale(parameter, target, dt, index2) * avatar.Scaling;

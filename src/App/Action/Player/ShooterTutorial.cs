@@ -1,6 +1,5 @@
 using UnityEngine;
 using UniRx;
-using UnityGame.Core.Rx;
 using System;
 using UnityGame.Touch;
 using UnityGame.App.Action.Shell;

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UniRx;
 using UniRx.Triggers;
-using UnityGame.Core.Rx;
 using UnityGame.Utility;
 using UnityGame.App.Action.Object;
 

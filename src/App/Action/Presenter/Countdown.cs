@@ -5,7 +5,6 @@ using UnityGame.Core;
 using UnityGame.Core.UI;
 using UniRx;
 using UniRx.Triggers;
-using UnityGame.Core.Rx;
 using UnityGame.Utility;
 
 namespace UnityGame.App.Action.Presenter

@@ -1,0 +1,10 @@
+namespace UnityGame.App
+{
+	/// <summary>
+	/// Hands out IDs.
+	/// </summary>
+	public interface IID
+	{
+		int GetID();
+	}
+}

@@ -1,0 +1,38 @@
+// Stand-in for Unity's UnityEngine.AsyncOperation and ResourceRequest (done at the start of the next frame; see README).
+using System;
+
+namespace UnityEngine
+{
+	public class AsyncOperation : YieldInstruction
+	{
+		public bool isDone { get; private set; }
+		public float progress { get; internal set; }
+		public bool allowSceneActivation { get; set; } = true;
+
+		internal void Complete()
+		{
+			isDone = true;
+			progress = 1f;
+		}
+	}
+
+	public class ResourceRequest : AsyncOperation
+	{
+		readonly string _Path;
+		readonly Type _Type;
+		bool _Loaded;
+		Object _Asset;
+
+		internal ResourceRequest(string path, Type type) { _Path = path; _Type = type; }
+
+		// Read before it is done, the asset loads at once (as in Unity).
+		public Object asset
+		{
+			get
+			{
+				if (!_Loaded) { _Asset = Resources.Load(_Path, _Type); _Loaded = true; }
+				return _Asset;
+			}
+		}
+	}
+}
