@@ -125,17 +125,17 @@ namespace UniRx
 			return asyncOperation.AsAsyncOperationObservable();
 		}
 
-		// The operation once it is done (at once when it is done already), then completion.
+		// The operation when it is done (at once when it is done already), then completion: a scene's load is
+		// heard before the Start of its objects, which read what the listeners hand them.
 		public static IObservable<T> AsAsyncOperationObservable<T>(this T asyncOperation) where T : AsyncOperation
 		{
 			return Rx.Create<T>(observer => {
-				Func<bool> step = () => {
-					if (!asyncOperation.isDone) { return true; }
+				Action<AsyncOperation> done = _ => {
 					observer.OnNext(asyncOperation);
 					observer.OnCompleted();
-					return false;
 				};
-				return step() ? FrameClock.Instance.EveryFrame(step) : Disposable.Empty;
+				asyncOperation.completed += done;
+				return Disposable.Create(() => asyncOperation.completed -= done);
 			});
 		}
 

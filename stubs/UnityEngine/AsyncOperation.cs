@@ -9,10 +9,24 @@ namespace UnityEngine
 		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
 
+		Action<AsyncOperation> _Completed;
+
+		// Called once done, inside the step that completes it (a loaded scene: after its Awake, before its Start);
+		// a handler added when already done is called at once.
+		public event Action<AsyncOperation> completed
+		{
+			add { if (isDone) value(this); else _Completed += value; }
+			remove { _Completed -= value; }
+		}
+
 		internal void Complete()
 		{
 			isDone = true;
 			progress = 1f;
+			var completed = _Completed;
+			_Completed = null;
+			try { completed?.Invoke(this); }
+			catch (Exception e) { Host.Report(e); }
 		}
 	}
 

@@ -14,13 +14,16 @@ namespace UnityEngine
 
 		public static ILogger unityLogger { get; private set; } = new Logger();
 
-		public static void Log(object message) { }
+		// Stand-in only: what Log was given (quiet, but a test may read it); cleared by Reset.
+		public static readonly System.Collections.Generic.List<string> Logged = new System.Collections.Generic.List<string>();
+
+		public static void Log(object message) { if (unityLogger.logEnabled) Logged.Add(message?.ToString()); }
 		public static void LogWarning(object message) { }
 		public static void LogError(object message) { Write("Error: " + message); }
 		public static void LogException(Exception exception) { Write("Exception: " + exception); }
 
 		static void Write(string text) { if (unityLogger.logEnabled) Console.Error.WriteLine(text); }
 
-		internal static void Reset() { unityLogger = new Logger(); }
+		internal static void Reset() { unityLogger = new Logger(); Logged.Clear(); }
 	}
 }

@@ -168,6 +168,7 @@ public class Tutorial : Base
 	{
 		// 表示内容を取得
 		var texts = GetTexts(textNo);
+		_MessageWindow[posIndex].SetActive(true);
 		var anim = _MessageWindow[posIndex].GetComponentInChildren<TypefaceAnimator>();
 		var text = _MessageWindow[posIndex].GetComponentInChildren<Text>();
 		var cg =  _MessageWindow[posIndex].GetComponentInChildren<CanvasGroup>();
@@ -189,7 +190,6 @@ public class Tutorial : Base
 			anim.Play();
 		};
 
-		_MessageWindow[posIndex].SetActive(true);
 		cg.alpha = 0;
 		LeanTween.alphaCanvas(cg, 1, 0.5f);
 		setText();

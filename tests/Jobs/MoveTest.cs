@@ -1,0 +1,56 @@
+using UnityEngine;
+using UnityGame.App;
+using Xunit;
+
+namespace Tests.Jobs
+{
+	public class MoveTest : GameTest
+	{
+		[Fact]
+		public void SwipesMoveThePlayerTurnAtOpenCellsAndWallsStopIt()
+		{
+			var m = T4Match.Build(T4Match.Floor, 1, 0);
+			T4Match.SwipeTo(Vector3.right);                 // during the countdown: ignored
+			Until(() => m.Playing, 400);
+			Frames(30);
+			Assert.Equal(new Vector3(1.5f, 0, 1.5f), m.Pos);
+
+			T4Match.SwipeTo(Vector3.forward);               // up the open column x = 1
+			Frames(20);
+			T4Match.SwipeTo(Vector3.right);                 // (2, 2) is a wall: kept for (2, 3)
+			Frames(40);
+			Assert.True(m.Player.transform.Find("Glide2(Clone)").gameObject.activeSelf, "the trail to the right shows");
+			m.UntilStill();
+
+			Assert.Equal(new Vector2Int(5, 3), m.Cell);     // stopped by the wall at x = 6
+			Assert.InRange(m.Pos.z, 3.25f, 3.3f);           // turned once within a quarter of the centre
+			Assert.Equal(90f, m.Player.GetComponent<Provider>().Rotation.eulerAngles.y, 1);
+			NoErrors();
+		}
+
+		[Fact]
+		public void AReverseSwipeTurnsBackAtOnceAnywhereInACell()
+		{
+			var m = T4Match.Play();
+			T4Match.SwipeTo(Vector3.right);
+			Frames(8);
+			Assert.True(m.Pos.x > 1.8f);                    // past the turning band of cell 1
+			T4Match.SwipeTo(Vector3.left);
+			Assert.True(m.Player.GetComponent<Rigidbody>().velocity.x < 0);
+			m.UntilStill();
+			Assert.Equal(1.25f, m.Pos.x, 3);                // against the wall at x = 1
+		}
+
+		[Fact]
+		public void TheGroundUnderThePlayerDoesNotStopIt()
+		{
+			var m = T4Match.Play();
+			T4Match.SwipeTo(Vector3.right);
+			var ground = Make("Ground", null, typeof(BoxCollider)).GetComponent<BoxCollider>();
+			ground.center = new Vector3(3, -0.45f, 2);      // 0.05 into the moving player's feet
+			ground.size = new Vector3(10, 1, 10);
+			m.UntilStill();
+			Assert.Equal(new Vector2Int(2, 1), m.Cell);     // stopped by the block at (3, 1) only
+		}
+	}
+}
