@@ -46,10 +46,13 @@ namespace Tests.Jobs
 			Until(() => IsLoaded("Setting") && Input<Setting>().enabled);
 			Assert.False(Scene<Top>().transform.Find("Canvas").gameObject.activeSelf);
 			Assert.Single(events, e => e.Event == SceneEvent.PreLoad);
+			SaveManager.Instance.Game.Avatar.Ids[1] = 2;
 
 			Click(Changer<Setting>("Top"));
 			Until(() => !IsLoaded("Setting") && Input<Top>().enabled);
 			Assert.True(Scene<Top>().transform.Find("Canvas").gameObject.activeSelf);
+			Until(() => ShownParts().Contains("Weapon/2"));
+			Assert.Equal(new[] { "Character/1", "Weapon/2" }, ShownParts());
 			Assert.False(SceneManager.Instance.IsExist("Setting"));
 			NoErrors();
 		}

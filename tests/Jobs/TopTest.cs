@@ -22,7 +22,7 @@ namespace Tests.Jobs
 			Frames(2);
 			var events = SceneEvents();
 			Until(() => input.gameObject.activeInHierarchy && !UIBase.IsTransition);
-			Assert.Equal(new[] { "Character/1", "Weapon/1" }, AvatarRoot.Cast<Transform>().Select(t => t.name).Where(n => n.Contains("/")));
+			Assert.Equal(new[] { "Character/1", "Weapon/1" }, ShownParts());
 
 			Type(input, "");
 			Click(Decide(input));

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGame.App;
@@ -19,15 +20,17 @@ namespace Tests
 		protected Button Battle;
 		protected Transform AvatarRoot;
 
-		/// <summary>Registers the Top scene: Battle button, avatar (body 1, weapon 1) and the coin classes.</summary>
+		/// <summary>Registers the Top scene: Battle button, avatar (body 1, weapons 1 and 2) and the coin classes.</summary>
 		protected void RegisterTop()
 		{
 			Prefab("Character/1", typeof(PrefabAvatar));
 			Prefab("Weapon/1", typeof(PrefabAvatar));
+			Prefab("Weapon/2", typeof(PrefabAvatar));
 			var avatars = ScriptableObject.CreateInstance<DataAvatar>();
 			avatars.AvatarData = new List<AvatarAsset> {
 				new AvatarAsset { No = 1, AvatarParts = AvatarParts.Character },
 				new AvatarAsset { No = 1, AvatarParts = AvatarParts.Weapon },
+				new AvatarAsset { No = 2, AvatarParts = AvatarParts.Weapon },
 			};
 			var lobby = ScriptableObject.CreateInstance<DataLobby>();
 			lobby.Matching = new List<MatchingData> {
@@ -82,6 +85,12 @@ namespace Tests
 			var list = new List<SceneParam>();
 			((IObservable<SceneParam>)Get(SceneManager.Instance, "_StreamScene")).Subscribe(list.Add);
 			return list;
+		}
+
+		/// <summary>The avatar parts Top shows ("Character/1", ...).</summary>
+		protected string[] ShownParts()
+		{
+			return AvatarRoot.Cast<Transform>().Select(t => t.name).Where(n => n.Contains("/")).ToArray();
 		}
 
 		protected static bool IsLoaded(string scene)

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityGame.App.Action;
@@ -14,18 +13,9 @@ namespace Tests
 	/// <summary>
 	/// Scene pieces of t2's tests: sound clips, popups kept with the managers.
 	/// </summary>
-	public abstract class T2Scenes : GameTest, IDisposable
+	public abstract class T2Scenes : GameTest
 	{
 		protected GameObject Mgr;
-
-		/// <summary>Also clears what the game keeps for the app's session (match settings, battle log, the fetched notice).</summary>
-		void IDisposable.Dispose()
-		{
-			Config.Reset();
-			BattleLog.Reset();
-			typeof(Announcement).GetField("_IsFetch", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-			Dispose();
-		}
 
 		/// <summary>The managers, their sound lists holding one clip per Bgm and Se name (SE one second long).</summary>
 		protected GameObject SoundManagers()

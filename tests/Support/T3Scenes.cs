@@ -43,7 +43,6 @@ namespace Tests
 				Stage(4, true, -1, 0, MatchingClass.Master),
 			};
 			Titles.TitleofRankData = new[] { 100, 300, 1000 }.Select(x => new TitleofRankData { Exp = x, Sprite = new Sprite() }).ToList();
-			Config.Reset();
 			Managers();
 			SaveManager().Game.PlayerName = "Pen";
 			SaveManager().Game.BattleLog.Exp = 150;
