@@ -36,7 +36,7 @@ namespace Tests.Jobs
 			Frames(10);
 			Assert.False(IsLoaded("Lobby"));
 
-			Type(ui.Input, "1234");
+			TypeIn(ui.Input, "1234");
 			Click(ui.Decide);
 			Until(() => PhotonNetwork.inRoom);
 			Assert.Equal("1234", PhotonNetwork.room.CustomProperties["P"]);
@@ -66,7 +66,7 @@ namespace Tests.Jobs
 			UntilShown(ui.Menu);
 			Click(ui.Member);
 			UntilShown(ui.MemberPassword);
-			Type(ui.MemberInput, password);
+			TypeIn(ui.MemberInput, password);
 			Click(ui.MemberDecide);
 			if (joins) {
 				Until(() => PhotonNetwork.inRoom);
@@ -92,7 +92,7 @@ namespace Tests.Jobs
 			var ui = LocalMenus();
 			UIManager.Instance.Show("LocalPasswordMember", null);
 			UntilShown(ui.MemberPassword);
-			if (typed != null) { Type(ui.MemberInput, typed); }
+			if (typed != null) { TypeIn(ui.MemberInput, typed); }
 			Assert.Equal(!empty, ui.MemberDecide.interactable);
 			Click(ui.MemberDecide);
 			Frames(30);

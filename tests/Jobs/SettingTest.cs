@@ -54,9 +54,9 @@ namespace Tests.Jobs
 			Click(name);
 			Until(() => input.gameObject.activeInHierarchy && !UIBase.IsTransition);
 			Assert.Equal("Pen", input.text);
-			Type(input, "");
+			TypeIn(input, "");
 			Assert.False(Decide(input).interactable, "an empty name cannot be decided");
-			Type(input, "Rock");
+			TypeIn(input, "Rock");
 			Click(Decide(input));
 			Until(() => !input.gameObject.activeInHierarchy);
 			Assert.Equal("Rock", name.transform.parent.Find("TextName").GetComponent<Text>().text);

@@ -24,11 +24,11 @@ namespace Tests.Jobs
 			Until(() => input.gameObject.activeInHierarchy && !UIBase.IsTransition);
 			Assert.Equal(new[] { "Character/1", "Weapon/1" }, ShownParts());
 
-			Type(input, "");
+			TypeIn(input, "");
 			Click(Decide(input));
 			Frames(30);
 			Assert.True(input.gameObject.activeInHierarchy, "an empty name cannot be decided");
-			Type(input, "Pen");
+			TypeIn(input, "Pen");
 			Click(Decide(input));
 			Until(() => !input.gameObject.activeInHierarchy);
 			Assert.Equal("Pen", SaveManager.Instance.Game.PlayerName);

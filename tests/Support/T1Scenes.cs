@@ -66,14 +66,6 @@ namespace Tests
 			return input;
 		}
 
-		/// <summary>Types a name and leaves the field, as a player does.</summary>
-		protected static void Type(InputField input, string text)
-		{
-			input.ActivateInputField();
-			input.text = text;
-			input.DeactivateInputField();
-		}
-
 		protected static Button Decide(InputField input)
 		{
 			return input.transform.parent.Find("ButtonDecide").GetComponent<Button>();

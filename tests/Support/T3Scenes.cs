@@ -261,14 +261,6 @@ namespace Tests
 			return go;
 		}
 
-		/// <summary>Types into a field and leaves it, as a player does.</summary>
-		protected static void Type(InputField input, string text)
-		{
-			input.ActivateInputField();
-			input.text = text;
-			input.DeactivateInputField();
-		}
-
 		/// <summary>Steps until the popup's root shows and no popup is fading.</summary>
 		protected static void UntilShown(GameObject root)
 		{
