@@ -24,7 +24,6 @@ public static class PhotonNetwork
 
 	public static PhotonPlayer player { get; private set; }
 	public static bool connected { get; private set; }
-	public static bool connectedAndReady { get { return connected; } }
 	public static bool insideLobby { get; private set; }
 	public static bool inRoom { get { return _Room != null; } }
 	public static bool autoJoinLobby { get; set; }
@@ -34,7 +33,6 @@ public static class PhotonNetwork
 	public static double time { get { return Time.time; } }
 	public static Room room { get { return _Room; } }
 	public static PhotonPlayer[] playerList { get { return _Room == null ? new PhotonPlayer[0] : _Room.Players.OrderBy(x => x.ID).ToArray(); } }
-	public static PhotonPlayer[] otherPlayers { get { return playerList.Where(x => !x.IsLocal).ToArray(); } }
 	public static PhotonPlayer masterClient { get { return playerList.FirstOrDefault(x => x.IsMasterClient); } }
 	public static bool isMasterClient { get { return _Room != null && player.IsMasterClient; } }
 

@@ -48,7 +48,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get; private set; }
-	public bool isReading { get { return !isWriting; } }
 	public int Count { get { return _Data.Count; } }
 
 	public void SendNext(object obj)

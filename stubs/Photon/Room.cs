@@ -83,7 +83,6 @@ public class Room : RoomInfo
 	}
 
 	public int PlayerCount { get { return Players.Count; } }
-	public int playerCount { get { return PlayerCount; } }
 	internal bool IsFull { get { return MaxPlayers > 0 && PlayerCount >= MaxPlayers; } }
 
 	internal PhotonPlayer AddPlayer(PhotonPlayer player)

@@ -159,11 +159,5 @@ namespace UnityEngine
 			return null;
 		}
 		public static GameObject FindGameObjectWithTag(string tag) { return FindWithTag(tag); }
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			var list = new List<GameObject>();
-			foreach (var go in Host.All.ToArray()) if (go.IsLive && go._Tag == tag) list.Add(go);
-			return list.ToArray();
-		}
 	}
 }

@@ -24,7 +24,6 @@ namespace UnityEngine
 			if (free >= 0) _Names[free] = layerName;
 			return free;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < 32 ? _Names[layer] ?? "" : ""; }
 
 		internal static void Reset()
 		{

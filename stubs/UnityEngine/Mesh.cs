@@ -25,6 +25,5 @@ namespace UnityEngine
 		readonly Dictionary<string, Texture> _Textures = new Dictionary<string, Texture>();
 
 		public void SetTexture(string name, Texture value) { _Textures[name] = value; }
-		public Texture GetTexture(string name) { Texture t; return _Textures.TryGetValue(name, out t) ? t : null; }
 	}
 }

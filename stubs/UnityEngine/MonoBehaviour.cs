@@ -20,6 +20,5 @@ namespace UnityEngine
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null && ReferenceEquals(routine._Owner, this)) routine.Stop(); }
 		public void StopCoroutine(IEnumerator routine) { Coroutine.StopAll(this, routine); }
-		public void StopAllCoroutines() { Coroutine.StopAll(this, null); }
 	}
 }

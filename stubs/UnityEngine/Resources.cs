@@ -64,12 +64,6 @@ namespace UnityEngine
 			return r;
 		}
 
-		public static AsyncOperation UnloadUnusedAssets()
-		{
-			var op = new AsyncOperation();
-			Host.Post(() => { op.Complete(); return true; });
-			return op;
-		}
 
 		internal static void Reset()
 		{

@@ -44,12 +44,6 @@ namespace UnityEngine.SceneManagement
 	{
 		public static int sceneCount { get { return Host.Loaded.Count; } }
 		public static Scene GetActiveScene() { return new Scene(Host.ActiveScene); }
-		public static bool SetActiveScene(Scene scene)
-		{
-			if (!scene.isLoaded || !Host.Loaded.Contains(scene._Data)) return false;
-			Host.ActiveScene = scene._Data;
-			return true;
-		}
 		public static Scene GetSceneByName(string name)
 		{
 			foreach (var s in Host.Loaded) if (s.Name == name) return new Scene(s);

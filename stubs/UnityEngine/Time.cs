@@ -8,7 +8,6 @@ namespace UnityEngine
 
 		public static float time { get { return (float)_Time; } }
 		public static float deltaTime { get; private set; }
-		public static float unscaledTime { get { return (float)_Unscaled; } }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get { return (float)_Unscaled; } }
 		public static float timeScale { get; set; } = 1f;

@@ -7,7 +7,6 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		public virtual Color color { get; set; } = Color.white;
-		public virtual bool raycastTarget { get; set; } = true;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 
 		// No renderer: nothing rebuilds the mesh (a BaseMeshEffect's ModifyMesh is called by whoever builds one).
