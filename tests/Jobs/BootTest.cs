@@ -9,14 +9,14 @@ namespace Tests.Jobs
 		[Fact]
 		public void InitStartsTheSdksAsksForNotificationsAndLoadsTop()
 		{
-			var managers = Managers();
+			Managers();
 			Make("Init", null, typeof(Init));
 			Frames(2);
 			Assert.Equal("Top", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
 			Assert.Equal(new[] { "InitPlugin", "startApplication", "startSession" }, IgaworksUnityAOS.IgaworksUnityPluginAOS.Log);
 			Assert.Contains("PermitNotification", Plugins.Log);
 			Assert.Single(Tenjin.Log);
-			Assert.True(managers != null, "the managers live across the load");
+			Assert.True(UnityGame.App.Manager.SaveManager.Instance != null, "the managers live across the load");
 			NoErrors();
 		}
 	}
