@@ -45,6 +45,18 @@ namespace Tests.Jobs
 			Assert.Equal(blue, hit.main.startColor);
 			fx.Activate(EffectType.Fall, Vector3.zero, Quaternion.identity, 9);
 			Assert.Equal(Color.white, Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), x => x.name == "Effect4(Clone)").main.startColor);
+
+			// The next match, on the same managers, in a room another client made: this player is number 2 there,
+			// so a rival's hit on player 2 shows here and one on player 1 does not.
+			PhotonNetwork.LeaveRoom();
+			Frames(1);
+			PhotonNetwork.AddRemoteRoom("Other", null, 4);
+			PhotonNetwork.JoinRandomRoom();
+			Frames(1);
+			fx.OnReceive(EffectType.ShellHit, Vector3.zero, Quaternion.identity, 1, 2);
+			fx.OnReceive(EffectType.Kill, Vector3.zero, Quaternion.identity, 1, 1);
+			Assert.Single(Object.FindObjectsOfType<ParticleSystem>(), x => x.name == "Effect0(Clone)");
+			Assert.DoesNotContain(Object.FindObjectsOfType<ParticleSystem>(), x => x.name == "Effect3(Clone)");
 			NoErrors();
 		}
 

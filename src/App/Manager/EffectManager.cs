@@ -13,7 +13,6 @@ namespace UnityGame.App.Manager
 		public static EffectManager Instance { get { return (EffectManager)Core.Singleton<Core.Effect.EffectSystem>.Instance; } }
 
 		private PhotonView _PhotonView = null;
-		private int _MyID = 0;
 
 		private PhotonView PhotonView()
 		{
@@ -22,8 +21,8 @@ namespace UnityGame.App.Manager
 
 		private int MyID()
 		{
-			// The ID is cached on first use. 0 is treated as not yet fetched.
-			return _MyID != 0 ? _MyID : _MyID = PhotonUtility.MyID;
+			// This player's number in the current room, read each time: it changes from match to match.
+			return PhotonUtility.MyID;
 		}
 
 		public GameObject Activate(EffectType type, Vector3 wpos, Quaternion rot, Transform parent = null)

@@ -265,8 +265,8 @@ namespace UnityGame.App.Action.Player
 
                         var param = AvatarUtil.GetAvatarParameter(parameter, ParameterType.SortingOrder, AvatarParts.OptionFace, target, dt, index2);
                         // Sort order comes from the body data first, then the accessory's own data
-                        // for this direction and index 0. If neither has one, it uses ClothF when
-                        // facing forward and OptionFaceB otherwise.
+                        // for this direction and index 0. If neither has one, it uses HeadF when
+                        // facing forward and HeadB otherwise.
                         optionFaceSR.sortingOrder =
                             Sort.GetValue(param != null
                                 ? param.SortingType
