@@ -20,8 +20,7 @@ namespace Tests.Jobs
 
 			var copy = RemoteLobbyPlayer(PhotonNetwork.AddRemotePlayer("Rival"), 2, 500);
 			Frames(3);
-			var mine = Object.FindObjectsOfType<LobbyPlayer>().Single(x => x.gameObject != copy);
-			Assert.Contains("Character/1", mine.transform.Find("Avatar").Cast<Transform>().Select(x => x.name));
+			Assert.Contains("Character/1", MyAvatar());
 			Assert.Contains("Character/1", copy.transform.Find("Avatar").Cast<Transform>().Select(x => x.name));
 			Assert.Equal(new Vector3(3, 1, 0), copy.transform.position);
 			Assert.Equal(new[] { "Pen", "Rival" }, Slots.Select(Name));

@@ -19,6 +19,7 @@ namespace Tests.Jobs
 		{
 			RegisterLobby();
 			var ui = LocalMenus();
+			LoadTop();
 			UIManager.Instance.Show("LocalMenu", null);
 			UntilShown(ui.Menu);
 			Click(ui.Leader);
@@ -38,10 +39,11 @@ namespace Tests.Jobs
 
 			TypeIn(ui.Input, "1234");
 			Click(ui.Decide);
-			Until(() => PhotonNetwork.inRoom);
+			Until(() => PhotonNetwork.inRoom && !IsLoaded("Top"));
 			Assert.Equal("1234", PhotonNetwork.room.CustomProperties["P"]);
 			Assert.Equal("1234", SaveManager().Game.LocalBattle.Password);
 			Frames(2);
+			Assert.Contains("Character/1", MyAvatar());
 			Assert.True(BtnStart.gameObject.activeSelf);
 			Assert.False(BtnStart.interactable, "alone, the match cannot start");
 
@@ -105,6 +107,7 @@ namespace Tests.Jobs
 		public void ALocalRoomStartsByItselfOnlyWhenFull(int members, string shown, bool canLeave)
 		{
 			RegisterLobby();
+			LoadTop();
 			Config.SetLocal("1234");
 			EnterLobby(new SceneParam { ConnectType = ConnectType.Leader });
 			for (var i = 0; i < members; i++) { PhotonNetwork.AddRemotePlayer("Member" + i); }

@@ -19,9 +19,9 @@ namespace Tests
 {
 	/// <summary>
 	/// Scenes of the lobby, local play and match start tests: the Lobby (two player frames), the Game's
-	/// Standby and Countdown, and the parts the other clients and the server play.
+	/// Standby and Countdown, and the parts the other clients and the server play; Top is the title's.
 	/// </summary>
-	public abstract class T3Scenes : GameTest
+	public abstract class T3Scenes : T1Scenes
 	{
 		/// Stage 1 mini (Beginner, Intermediate), 2 (Beginner), 3 (Master), 4 mini (Master); local play lists 2 then 1.
 		protected readonly DataStage Stages;
@@ -104,7 +104,7 @@ namespace Tests
 				list.AddComponent<StampPresenter>();
 				lobby.gameObject.SetActive(true);
 			});
-			Host.RegisterScene("Top", () => { });
+			RegisterTop();
 			Host.RegisterScene("Game", () => { });
 		}
 
@@ -125,11 +125,25 @@ namespace Tests
 
 		protected static Image Stamp(LobbyFrame slot) { return (Image)Get(slot, "_ImageStamp"); }
 
-		/// <summary>Goes to the lobby as the title or a local menu does, and waits for the room.</summary>
+		/// <summary>Goes from a loaded Top to the lobby as the title or a local menu does, and waits for the room and the fade-in.</summary>
 		protected void EnterLobby(object param = null)
 		{
+			if (!IsLoaded("Top")) { LoadTop(); }
 			SceneManager.Instance.Change("Lobby", true, param ?? "Top");
-			Until(() => PhotonNetwork.inRoom && Slots.Count > 0 && Name(Slots[PhotonUtility.MyID - 1]) == "Pen");
+			Until(() => PhotonNetwork.inRoom && !IsLoaded("Top") && Name(Slots[PhotonUtility.MyID - 1]) == "Pen");
+		}
+
+		protected static void LoadTop()
+		{
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Top");
+			Frames(1);
+		}
+
+		/// <summary>The avatar parts that this player's own LobbyPlayer shows.</summary>
+		protected static string[] MyAvatar()
+		{
+			var mine = UnityEngine.Object.FindObjectsOfType<LobbyPlayer>().Single(x => x.GetComponent<PhotonView>().isMine);
+			return mine.transform.Find("Avatar").Cast<Transform>().Select(x => x.name).ToArray();
 		}
 
 		/// <summary>A ranked room made by another client.</summary>
@@ -265,11 +279,6 @@ namespace Tests
 		protected static void UntilShown(GameObject root)
 		{
 			Until(() => root.activeInHierarchy && !UnityGame.Core.UI.UIBase.IsTransition);
-		}
-
-		protected static bool IsLoaded(string scene)
-		{
-			return UnityEngine.SceneManagement.SceneManager.GetSceneByName(scene).isLoaded;
 		}
 
 		protected static string ActiveScene()

@@ -99,9 +99,10 @@ namespace UnityGame.App.Scene
 			streamEvent.Where(x => x == LobbyEvent.Error).Subscribe(_ => backTop(false)).AddTo(this);
 			this.OnDisconnectedFromPhotonAsObservable().Where(_ => !isStarting).Subscribe(_ => backTop(true)).AddTo(this);
 
-			// Connecting waits a frame, so the scene param has arrived and the other objects of the
-			// scene (LobbyController, LobbyFrame) listen for the room callbacks from their Start.
-			Observable.NextFrame().Subscribe(_ =>
+			// Connecting waits until this scene is shown: the scene param has arrived, the other objects of
+			// the scene (LobbyController, LobbyFrame) listen for the room callbacks from their Start, and the
+			// scene left behind is being unloaded, so this player's LobbyPlayer is not made in it.
+			_Stream.Where(x => x.Event == SceneEvent.Showed && x.Name == GetType().Name).First().Subscribe(_ =>
 			{
 				// Null or "Top" is a ranked match, in the class chosen before the change.
 				param = _Param as Local.SceneParam;
