@@ -31,7 +31,7 @@ namespace Tests.Jobs
 			save.Coin = 50;
 			CodelessIAPStoreListener.AddProduct("stamp3", "$0.99");
 			Make("Store", null, typeof(Purchase)).tag = "Purchase";
-			var bodies = Avatars(AvatarParts.Character, Rule(Type.Free), Rule(Type.Coin, 100));
+			var bodies = Avatars(AvatarParts.Character, Rule(Type.Free), Rule(Type.Coin, 100), Rule(Type.RankBattle, 3), Rule(Type.LocalBattle, 2));
 			var stamps = Stamps(Rule(Type.Free), Rule(Type.Video, 2), Rule(Type.Purchase, 0, "stamp3"));
 			var scene = SceneRoot<Customize>();
 			var canvas = scene.transform.Find("Canvas");
@@ -56,6 +56,16 @@ namespace Tests.Jobs
 			Assert.True(Shows(avatar, "Character/2"));
 			Click(Decide(bodyList));
 			Assert.Equal(1, save.Game.Avatar.Ids[0]);
+			// After it, bodies unlocked by battle counts show their own: 3 of 3 ranked battles is enough, 1 of 2 local ones is not.
+			save.Game.BattleLog.Count = 4;
+			save.Game.LocalBattle.Count = 1;
+			foreach (var (entry, shown) in new[] { (2, "Ranked battles 3/3"), (3, "Local battles 1/2") })
+			{
+				Click(Entries(bodyList)[entry]);
+				Assert.Equal(shown, Decide(bodyList).GetComponentInChildren<Text>().text);
+				Assert.Equal(entry == 2, Decide(bodyList).interactable);
+			}
+			Click(Entries(bodyList)[1]);
 			save.Coin = 150;
 			Click(Decide(bodyList));
 			Assert.Equal(50, save.Coin);

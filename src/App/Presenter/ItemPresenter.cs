@@ -103,8 +103,20 @@ namespace UnityGame.App.Presenter
 						text.text = string.Format("{0}", data.Amount);
 						break;
 					case ReleaseData.ReleaseType.LocalBattle:
+						_Decide.interactable = save.LocalBattle.Count >= data.Amount;
+						text.text = TextData.Get("Unlock1");
+						text.text = text.text.Replace("{m}", string.Format("{0}", save.LocalBattle.Count));
+						text.text = text.text.Replace("{n}", string.Format("{0}", data.Amount));
+						image.sprite = _Sprites.Long;
 						break;
 					case ReleaseData.ReleaseType.RankBattle:
+						// Ranked battles: the total minus the local count.
+						var rankCount = save.BattleLog.Count - save.LocalBattle.Count;
+						_Decide.interactable = rankCount >= data.Amount;
+						text.text = TextData.Get("Unlock2");
+						text.text = text.text.Replace("{m}", string.Format("{0}", rankCount));
+						text.text = text.text.Replace("{n}", string.Format("{0}", data.Amount));
+						image.sprite = _Sprites.Long;
 						break;
 					case ReleaseData.ReleaseType.RankingBattleFirst:
 						// Ranked first places: the total minus the local count.
