@@ -81,8 +81,6 @@ namespace Tests.Jobs
 		public void ABridgeTurnsEveryFiveSecondsAndCollapsesOnceNoFloorIsLeftAround()
 		{
 			Managers();
-			var standby = Make("Standby", null, typeof(Clock));
-			standby.tag = "Standby";
 			var sprites = new[] { new Sprite(), new Sprite() };
 			var prefab = Prefab("Gimmick/102", typeof(Rigidbody), typeof(BoxCollider));
 			prefab.GetComponent<Rigidbody>().isKinematic = true;
@@ -92,13 +90,13 @@ namespace Tests.Jobs
 			var root = Make("Root", prefab.transform, typeof(BoxCollider));
 			Make("Image", root.transform, typeof(SpriteRenderer));
 			Add<Bridge>(prefab, "_Root", root, "_Dead", dead, "_SpriteBridge", sprites);
-			var stage = Stage(StageData(new[] { N, N, N }, new[] { N, B, N }, new[] { N, N, N }));
+			var data = StageData(new[] { N, N, N }, new[] { N, B, N }, new[] { N, N, N });
+			var stage = Stage(data);
+			var start = StartTime(data);
 			Frames(2);
-			var bridge = UnityEngine.Object.FindObjectOfType<Bridge>();
-			var turned = bridge.transform.Find("Root");
-			standby.GetComponent<Clock>().Time.OnNext(Time.time);
+			var turned = UnityEngine.Object.FindObjectOfType<Bridge>().transform.Find("Root");
 
-			Frames(330);
+			Until(() => start() >= 0 && Time.time >= start() + 5.5f);
 			Assert.Equal(90f, turned.localEulerAngles.y, 1);
 			Assert.Same(sprites[0], turned.GetComponentInChildren<SpriteRenderer>().sprite);
 			Assert.True(turned.GetComponent<Collider>().enabled);
@@ -127,7 +125,7 @@ namespace Tests.Jobs
 		}
 
 		[Fact]
-		public void SuddenDeathDropsOneBlockOnEveryOpenCellOfAStageWithHolesBeforeTheEnd()
+		public void SuddenDeathDropsOneBlockOnEveryOpenCellOfAStageWithHolesFromTheStartToASecondBeforeTheEnd()
 		{
 			Managers();
 			Prefab("Gimmick/101");
@@ -139,16 +137,24 @@ namespace Tests.Jobs
 			var data = StageData(rows);
 			var stage = Stage(data);
 			Make("Judge", null, typeof(PhotonView), typeof(Judge)).tag = "Judge";
-			var clock = Make("GameTime", null, typeof(Clock)).GetComponent<Clock>();
-			var closer = Add<SuddenDeath>(new GameObject("SuddenDeath"), "_DataStage", data, "_FixedBlock", DropBlock(), "_GameTime", clock.gameObject);
+			var start = StartTime(data);
+			var time = Add<GameTime>(new GameObject("GameTime"), "_GameSec", 20f);
+			var closer = Add<SuddenDeath>(new GameObject("SuddenDeath"), "_DataStage", data, "_FixedBlock", DropBlock(), "_GameTime", time.gameObject);
 			var crushed = Body(new Vector3(2.5f, 0f, 2.5f), 3);
 			var dead = new List<VitalityParam>();
 			crushed.GetComponent<IVitality>().OnDestroy().Subscribe(dead.Add);
-			Frames(2);
 
-			var end = Time.time + 20f;
-			clock.Time.OnNext(end);
-			Until(() => Time.time >= end, 1300);
+			// Nothing falls during the countdown; the last block lands a second before the end.
+			Until(() => start() >= 0);
+			Until(() => Time.time >= start() - 0.05f);
+			Assert.Equal(0, closer.transform.childCount);
+			var last = 0f;
+			var filled = 0;
+			Until(() => {
+				if (closer.transform.childCount > filled) { filled = closer.transform.childCount; last = Time.time; }
+				return Time.time >= start() + 20f;
+			}, 1500);
+			Assert.InRange(last, start() + 17.5f, start() + 19.1f);
 			var cells = closer.transform.Cast<Transform>().Select(b => ((int)b.position.x, (int)b.position.z)).OrderBy(c => c);
 			var open = Enumerable.Range(0, 16).Select(i => (i % 4, i / 4)).Where(c => rows[c.Item2][c.Item1] == N || rows[c.Item2][c.Item1] == 2).ToList();
 			Assert.Equal(open.OrderBy(c => c), cells);

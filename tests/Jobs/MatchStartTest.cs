@@ -19,7 +19,7 @@ namespace Tests.Jobs
 
 		Standby Game(out Image image)
 		{
-			var standby = LoadGame(out var countdown, out _);
+			var standby = LoadGame(out var countdown);
 			((IObservableEx<float>)standby).OnStream().Subscribe(x => _Start = x);
 			((IPlay)countdown).OnPlay().Subscribe(x => _Playing = x);
 			image = (Image)Get(countdown, "_Image");

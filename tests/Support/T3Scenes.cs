@@ -188,30 +188,15 @@ namespace Tests
 		}
 
 		/// <summary>Registers Game with Standby, Countdown (sprites 0..3) and the Player prefab, and loads it as the lobby does.</summary>
-		protected Standby LoadGame(out Countdown countdown, out Sprite[] sprites)
+		protected Standby LoadGame(out Countdown countdown)
 		{
 			Config.StageId = 2;
-			var player = Make("Player", null, typeof(PhotonView), typeof(Provider));
-			Resources.Register("Player", player);
 			Standby standby = null;
 			Countdown cd = null;
-			var art = Enumerable.Range(0, 4).Select(i => new Sprite { name = "Count" + i }).ToArray();
-			Host.RegisterScene("Game", () =>
-			{
-				var go = Make("Standby", null, typeof(PhotonView));
-				go.tag = "Standby";
-				standby = Add<Standby>(go, "_DataStage", Stages);
-				go = Make("Countdown");
-				go.tag = "Canvas/Countdown";
-				go.SetActive(false);
-				Make("Root", go.transform, typeof(CanvasGroup));
-				cd = Add<Countdown>(go, "_Image", Make("Image", go.transform, typeof(Image)).GetComponent<Image>(), "_Sprites", art);
-				go.SetActive(true);
-			});
+			Host.RegisterScene("Game", () => standby = T5Scenes.Standby(Stages, out cd));
 			PhotonNetwork.LoadLevel("Game");
 			Frames(1);
 			countdown = cd;
-			sprites = art;
 			return standby;
 		}
 

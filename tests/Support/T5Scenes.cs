@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using UniRx;
 using UnityEngine;
+using UnityEngine.UI;
+using UnityGame.App;
 using UnityGame.App.Action;
+using UnityGame.App.Action.Presenter;
 using UnityGame.App.Action.Object;
 using UnityGame.App.Network;
 using UnityGame.Data;
@@ -14,13 +17,6 @@ namespace Tests
 	/// <summary>Scene pieces of the stage, the players and the match end (jobs 12 to 15).</summary>
 	public static class T5Scenes
 	{
-		/// <summary>A time the scene wires in: the start time Standby gives Bridge, or the end time SuddenDeath gets.</summary>
-		public class Clock : MonoBehaviour, IObservableEx<float>
-		{
-			public readonly Subject<float> Time = new Subject<float>();
-			IObservable<float> IObservableEx<float>.OnStream() { return Time; }
-		}
-
 		/// <summary>The stage asset: rows of floor numbers, z from 0 up.</summary>
 		public static DataStage StageData(params int[][] rows)
 		{
@@ -41,6 +37,32 @@ namespace Tests
 			new GameObject("Warps").tag = "Warp";
 			var go = new GameObject("Stage") { tag = "Stage" };
 			return GameTest.Add<Stage>(go, "_DataStage", data);
+		}
+
+		/// <summary>The Game scene's Standby (tagged "Standby"), the Player prefab it places and the Countdown (sprites Count0 to Count3).</summary>
+		public static Standby Standby(DataStage data, out Countdown countdown)
+		{
+			GameTest.Prefab("Player", typeof(PhotonView), typeof(Provider));
+			var go = GameTest.Make("Standby", null, typeof(PhotonView));
+			go.tag = "Standby";
+			var standby = GameTest.Add<Standby>(go, "_DataStage", data);
+			go = GameTest.Make("Countdown");
+			go.tag = "Canvas/Countdown";
+			go.SetActive(false);
+			GameTest.Make("Root", go.transform, typeof(CanvasGroup));
+			countdown = GameTest.Add<Countdown>(go, "_Image", GameTest.Make("Image", go.transform, typeof(Image)).GetComponent<Image>(),
+				"_Sprites", Enumerable.Range(0, 4).Select(i => new Sprite { name = "Count" + i }).ToArray());
+			go.SetActive(true);
+			return standby;
+		}
+
+		/// <summary>The match's start time once the Game scene's Standby has settled it, alone on a stage (one start).</summary>
+		public static Func<float> StartTime(DataStage data)
+		{
+			data.StageData[0].StartSet = new List<StartSetData> { new StartSetData() };
+			var start = -1f;
+			((IObservableEx<float>)Standby(data, out _)).OnStream().Subscribe(x => start = x);
+			return () => start;
 		}
 
 		/// <summary>A gimmick prefab filling its cell with a trigger box.</summary>
