@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
@@ -6,20 +5,20 @@ using UnityEngine.Purchasing;
 namespace UnityGame.App
 {
 	/// <summary>
-	/// 課金: buys a product through Unity IAP's codeless store; the callback runs only when the
-	/// store reports the product paid.
+	/// 課金: buys a product through Unity IAP's codeless store; the store's answer comes to the
+	/// IAPListener on this object, and the callback runs only when the product is paid.
 	/// </summary>
 	public class Purchase : MonoBehaviour
 	{
 		public void Buy(string productId, UnityAction onBought)
 		{
-			var store = CodelessIAPStoreListener.Instance;
-			Action<Product> succeeded = null;
-			Action<Product, PurchaseFailureReason> failed = null;
+			var listener = GetComponent<IAPListener>();
+			UnityAction<Product> succeeded = null;
+			UnityAction<Product, PurchaseFailureReason> failed = null;
 			UnityAction end = () =>
 			{
-				store.PurchaseSucceeded -= succeeded;
-				store.PurchaseFailed -= failed;
+				listener.onPurchaseComplete.RemoveListener(succeeded);
+				listener.onPurchaseFailed.RemoveListener(failed);
 			};
 			succeeded = x =>
 			{
@@ -33,9 +32,9 @@ namespace UnityGame.App
 				end();
 				Debug.Log(string.Format("Purchase {0} failed: {1}", productId, reason));
 			};
-			store.PurchaseSucceeded += succeeded;
-			store.PurchaseFailed += failed;
-			store.InitiatePurchase(productId);
+			listener.onPurchaseComplete.AddListener(succeeded);
+			listener.onPurchaseFailed.AddListener(failed);
+			CodelessIAPStoreListener.Instance.InitiatePurchase(productId);
 		}
 	}
 }

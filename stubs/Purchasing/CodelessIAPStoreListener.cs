@@ -1,5 +1,4 @@
 // Stand-in for Unity IAP's codeless store (UnityEngine.Purchasing): a local catalog that answers unpaid.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Purchasing
@@ -8,6 +7,8 @@ namespace UnityEngine.Purchasing
 	{
 		static CodelessIAPStoreListener _Instance;
 		static readonly Dictionary<string, Product> _Products = new Dictionary<string, Product>();
+		// The IAPListeners that are enabled: each hears every answer.
+		readonly List<IAPListener> _Listeners = new List<IAPListener>();
 
 		// The store is ready at once; a test may set false for a store still starting.
 		public static bool initializationComplete = true;
@@ -30,10 +31,6 @@ namespace UnityEngine.Purchasing
 			get { return _Instance ?? (_Instance = new CodelessIAPStoreListener()); }
 		}
 
-		// Raised before InitiatePurchase returns.
-		public event Action<Product> PurchaseSucceeded;
-		public event Action<Product, PurchaseFailureReason> PurchaseFailed;
-
 		// Stand-in only: puts a product in the store's catalog.
 		public static void AddProduct(string productId, string localizedPriceString)
 		{
@@ -47,26 +44,22 @@ namespace UnityEngine.Purchasing
 			return _Products.TryGetValue(productID, out product) ? product : null;
 		}
 
+		internal void AddListener(IAPListener listener) { _Listeners.Add(listener); }
+		internal void RemoveListener(IAPListener listener) { _Listeners.Remove(listener); }
+
+		// The answer reaches the enabled IAPListeners before this returns.
 		public void InitiatePurchase(string productId)
 		{
 			var product = GetProduct(productId);
-			if (!initializationComplete)
-			{
-				PurchaseFailed?.Invoke(product ?? new Product(productId, string.Empty), PurchaseFailureReason.PurchasingUnavailable);
-			}
-			else if (product == null)
-			{
-				PurchaseFailed?.Invoke(new Product(productId, string.Empty), PurchaseFailureReason.ProductUnavailable);
-			}
-			else if (TestPaysNext)
+			if (initializationComplete && product != null && TestPaysNext)
 			{
 				TestPaysNext = false;
-				PurchaseSucceeded?.Invoke(product);
+				foreach (var listener in _Listeners.ToArray()) listener.onPurchaseComplete.Invoke(product);
+				return;
 			}
-			else
-			{
-				PurchaseFailed?.Invoke(product, PurchaseFailureReason.PaymentDeclined);
-			}
+			var reason = !initializationComplete ? PurchaseFailureReason.PurchasingUnavailable
+				: product == null ? PurchaseFailureReason.ProductUnavailable : PurchaseFailureReason.PaymentDeclined;
+			foreach (var listener in _Listeners.ToArray()) listener.onPurchaseFailed.Invoke(product ?? new Product(productId, string.Empty), reason);
 		}
 	}
 

@@ -30,7 +30,7 @@ namespace Tests.Jobs
 			var save = SaveManager.Instance;
 			save.Coin = 50;
 			CodelessIAPStoreListener.AddProduct("stamp3", "$0.99");
-			Make("Store", null, typeof(Purchase)).tag = "Purchase";
+			Make("Store", null, typeof(IAPListener), typeof(Purchase)).tag = "Purchase";
 			var bodies = Avatars(AvatarParts.Character, Rule(Type.Free), Rule(Type.Coin, 100), Rule(Type.RankBattle, 3), Rule(Type.LocalBattle, 2));
 			var stamps = Stamps(Rule(Type.Free), Rule(Type.Video, 2), Rule(Type.Purchase, 0, "stamp3"));
 			var scene = SceneRoot<Customize>();
@@ -133,7 +133,7 @@ namespace Tests.Jobs
 			save.Game.ReleaseIds.AddRange(new[] { Category.Body, Category.Stamp }.Select(x => new ReleaseId { Category = x, Id = 2 }));
 			CodelessIAPStoreListener.AddProduct("weapon2", "$1");
 			CodelessIAPStoreListener.TestPaysNext = true;
-			Make("Store", null, typeof(Purchase)).tag = "Purchase";
+			Make("Store", null, typeof(IAPListener), typeof(Purchase)).tag = "Purchase";
 			var list = Weapons(Rule(Type.Free), Rule(type, amount, "weapon2"));
 
 			Click(Entries(list)[1]);
