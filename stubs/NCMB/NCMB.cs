@@ -40,10 +40,7 @@ namespace NCMB
 
 		public NCMBObject(string className)
 		{
-			ClassName = className;
 		}
-
-		public string ClassName { get; private set; }
 
 		// A missing key throws KeyNotFoundException.
 		public object this[string key]

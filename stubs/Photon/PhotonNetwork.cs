@@ -122,20 +122,6 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	public static bool JoinRoom(string roomName)
-	{
-		if (!connected || inRoom) return Refuse("JoinRoom");
-		_Pending.Add(() => Join(roomName, null));
-		return true;
-	}
-
-	public static bool JoinOrCreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
-	{
-		if (!connected || inRoom) return Refuse("JoinOrCreateRoom");
-		_Pending.Add(() => Join(roomName, roomOptions ?? new RoomOptions()));
-		return true;
-	}
-
 	public static bool JoinRandomRoom(Hashtable expectedCustomRoomProperties = null, byte expectedMaxPlayers = 0)
 	{
 		if (!connected || inRoom) return Refuse("JoinRandomRoom");
@@ -173,19 +159,6 @@ public static class PhotonNetwork
 		var created = new Room(roomName ?? Guid.NewGuid().ToString(), options ?? new RoomOptions());
 		_Rooms.Add(created);
 		Enter(created, "OnCreatedRoom");
-	}
-
-	// Joins the named room; with options, makes it when there is none.
-	static void Join(string roomName, RoomOptions createOptions)
-	{
-		if (!connected || inRoom) return;
-		var found = _Rooms.FirstOrDefault(x => x.Name == roomName);
-		if (found == null && createOptions != null) { Create(roomName, createOptions); return; }
-		object[] error = found == null ? new object[] { (short)32758, "Game does not exist" }
-			: !found.IsOpen ? new object[] { (short)32764, "Game closed" }
-			: found.IsFull ? new object[] { (short)32765, "Game full" } : null;
-		if (error != null) Raise("OnPhotonJoinRoomFailed", error);
-		else Enter(found);
 	}
 
 	static void Enter(Room joined, string firstCallback = null)
@@ -235,10 +208,9 @@ public static class PhotonNetwork
 		{
 			clones[i].viewID = ids[i];
 			clones[i].ownerId = player.ID;
-			clones[i].instantiationData = data;
 		}
 		_Instantiated.Add(go);
-		var info = new PhotonMessageInfo(player, time, clones[0]);
+		var info = new PhotonMessageInfo(player);
 		foreach (var component in go.GetComponents<MonoBehaviour>())
 		{
 			if (component != null) PhotonMessages.Invoke(component, "OnPhotonInstantiate", new object[0], info, false);

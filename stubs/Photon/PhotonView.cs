@@ -18,21 +18,15 @@ public enum PhotonTargets
 	MasterClient,
 	AllBuffered,
 	OthersBuffered,
-	AllViaServer,
-	AllBufferedViaServer,
 }
 
 public struct PhotonMessageInfo
 {
 	public readonly PhotonPlayer sender;
-	public readonly double timestamp;
-	public readonly PhotonView photonView;
 
-	public PhotonMessageInfo(PhotonPlayer player, double timestamp, PhotonView view)
+	public PhotonMessageInfo(PhotonPlayer player)
 	{
 		sender = player;
-		this.timestamp = timestamp;
-		photonView = view;
 	}
 }
 
@@ -48,7 +42,6 @@ public class PhotonStream
 	}
 
 	public bool isWriting { get; private set; }
-	public int Count { get { return _Data.Count; } }
 
 	public void SendNext(object obj)
 	{
@@ -60,11 +53,6 @@ public class PhotonStream
 	{
 		if (isWriting) throw new InvalidOperationException("ReceiveNext on a writing PhotonStream");
 		return _ReadIndex < _Data.Count ? _Data[_ReadIndex++] : null;
-	}
-
-	public object[] ToArray()
-	{
-		return _Data.ToArray();
 	}
 }
 
@@ -78,7 +66,6 @@ public class PhotonView : MonoBehaviour
 	public int viewID { get { return _ViewID; } set { _ViewID = value; } }
 	// 0 for a scene object: it belongs to the master client.
 	public int ownerId { get { return _OwnerID; } set { _OwnerID = value; } }
-	public object[] instantiationData { get; set; }
 
 	public PhotonPlayer owner
 	{
@@ -93,7 +80,6 @@ public class PhotonView : MonoBehaviour
 			return _OwnerID == PhotonNetwork.player.ID || (owner == null && PhotonNetwork.isMasterClient);
 		}
 	}
-	public bool IsMine { get { return isMine; } }
 
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
@@ -103,16 +89,10 @@ public class PhotonView : MonoBehaviour
 		if (local) ExecuteRpc(methodName, parameters);
 	}
 
-	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
-	{
-		if (!PhotonNetwork.inRoom) { Debug.LogError("RPC " + methodName + " outside a room"); return; }
-		if (targetPlayer != null && targetPlayer.IsLocal) ExecuteRpc(methodName, parameters);
-	}
-
 	// Runs the [PunRPC] methods of that name on this object's components (one per component), as the local copy.
 	void ExecuteRpc(string methodName, object[] parameters)
 	{
-		var info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, this);
+		var info = new PhotonMessageInfo(PhotonNetwork.player);
 		var found = false;
 		foreach (var component in GetComponents<MonoBehaviour>())
 		{
@@ -126,7 +106,7 @@ public class PhotonView : MonoBehaviour
 	internal void Serialize()
 	{
 		var stream = new PhotonStream(true, null);
-		var info = new PhotonMessageInfo(PhotonNetwork.player, PhotonNetwork.time, this);
+		var info = new PhotonMessageInfo(PhotonNetwork.player);
 		foreach (var component in ObservedComponents)
 		{
 			if (component == null) continue;
@@ -152,7 +132,6 @@ namespace Photon
 {
 	public class MonoBehaviour : UnityEngine.MonoBehaviour
 	{
-		public PhotonView photonView { get { return GetComponent<PhotonView>(); } }
 	}
 }
 

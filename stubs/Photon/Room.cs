@@ -14,21 +14,11 @@ public class PhotonPlayer
 
 	public int ID { get; internal set; }
 	public string NickName { get; set; }
-	public string name { get { return NickName; } set { NickName = value; } }
 	public bool IsLocal { get; private set; }
-	public bool isLocal { get { return IsLocal; } }
 	public bool IsMasterClient { get { return Room != null && Room.MasterClientId == ID; } }
-	public Hashtable CustomProperties { get; } = new Hashtable();
 
 	// The room this player is in (null when none).
 	internal Room Room;
-
-	public void SetCustomProperties(Hashtable propertiesToSet)
-	{
-		RoomInfo.Merge(CustomProperties, propertiesToSet);
-		if (Room != null && Room.Players.Contains(PhotonNetwork.player))
-			PhotonNetwork.Raise("OnPhotonPlayerPropertiesChanged", new object[] { this, propertiesToSet });
-	}
 }
 
 public class RoomInfo
@@ -37,14 +27,9 @@ public class RoomInfo
 	protected string[] _PropertiesForLobby = new string[0];
 
 	public string Name { get; protected set; }
-	public string name { get { return Name; } }
 	public int MaxPlayers { get; set; }
-	public int maxPlayers { get { return MaxPlayers; } set { MaxPlayers = value; } }
 	public bool IsOpen { get; set; } = true;
-	public bool open { get { return IsOpen; } set { IsOpen = value; } }
 	public bool IsVisible { get; set; } = true;
-	public bool visible { get { return IsVisible; } set { IsVisible = value; } }
-	public Hashtable CustomProperties { get { return _Properties; } }
 
 	// Null values remove keys, as Photon does.
 	internal static void Merge(Hashtable target, Hashtable set)
@@ -102,13 +87,6 @@ public class Room : RoomInfo
 		if (player.ID != MasterClientId) return false;
 		MasterClientId = Players.Count > 0 ? Players.Min(x => x.ID) : 0;
 		return Players.Count > 0;
-	}
-
-	public void SetCustomProperties(Hashtable propertiesToSet)
-	{
-		Merge(_Properties, propertiesToSet);
-		if (Players.Contains(PhotonNetwork.player))
-			PhotonNetwork.Raise("OnPhotonCustomRoomPropertiesChanged", propertiesToSet);
 	}
 }
 

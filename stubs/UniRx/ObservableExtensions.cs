@@ -13,16 +13,6 @@ namespace UniRx
 			return global::System.ObservableExtensions.Subscribe(source, onNext);
 		}
 
-		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Unit _ = default)
-		{
-			return global::System.ObservableExtensions.Subscribe(source, onNext, onError);
-		}
-
-		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action onCompleted, Unit _ = default)
-		{
-			return global::System.ObservableExtensions.Subscribe(source, onNext, onCompleted);
-		}
-
 		public static IDisposable Subscribe<T>(this IObservable<T> source, Action<T> onNext, Action<Exception> onError, Action onCompleted, Unit _ = default)
 		{
 			return global::System.ObservableExtensions.Subscribe(source, onNext, onError, onCompleted);

@@ -6,7 +6,6 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		public bool isDone { get; private set; }
-		public float progress { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
 
 		Action<AsyncOperation> _Completed;
@@ -22,7 +21,6 @@ namespace UnityEngine
 		internal void Complete()
 		{
 			isDone = true;
-			progress = 1f;
 			var completed = _Completed;
 			_Completed = null;
 			try { completed?.Invoke(this); }

@@ -21,7 +21,7 @@ namespace UnityEngine
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
 
-		// Playing from Play until Stop or Pause, or for a clip that does not loop, until its length has passed.
+		// Playing from Play until Stop, or for a clip that does not loop, until its length has passed.
 		public bool isPlaying
 		{
 			get
@@ -37,7 +37,6 @@ namespace UnityEngine
 			_StartTime = Time.time;
 		}
 		public void Stop() { _Playing = false; }
-		public void Pause() { _Playing = false; }
 
 		void Awake()
 		{

@@ -16,10 +16,8 @@ namespace UnityEngine
 
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 
-		public static bool operator ==(Color a, Color b) { return a.r == b.r && a.g == b.g && a.b == b.b && a.a == b.a; }
-		public static bool operator !=(Color a, Color b) { return !(a == b); }
-		public bool Equals(Color other) { return this == other; }
-		public override bool Equals(object other) { return other is Color && this == (Color)other; }
+		public bool Equals(Color other) { return r == other.r && g == other.g && b == other.b && a == other.a; }
+		public override bool Equals(object other) { return other is Color && Equals((Color)other); }
 		public override int GetHashCode() { return HashCode.Combine(r, g, b, a); }
 		public override string ToString()
 		{

@@ -1,6 +1,4 @@
 // Stand-in for Unity's UnityEngine.Component (a part of a GameObject; see README).
-using System;
-
 namespace UnityEngine
 {
 	public class Component : Object
@@ -9,13 +7,11 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return _GameObject; } }
 		public Transform transform { get { return _GameObject._Transform; } }
-		public string tag { get { return _GameObject.tag; } set { _GameObject.tag = value; } }
 		public bool CompareTag(string tag) { return _GameObject.CompareTag(tag); }
 		internal override string GetName() { return _GameObject.name; }
 		internal override void SetName(string value) { _GameObject.name = value; }
 
 		public T GetComponent<T>() { return _GameObject.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return _GameObject.GetComponent(type); }
 		public T[] GetComponents<T>() { return _GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return _GameObject.GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive) { return _GameObject.GetComponentInChildren<T>(includeInactive); }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutine types (Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame, CustomYieldInstruction; see README).
+// Stand-in for Unity's coroutine types (Coroutine, YieldInstruction, WaitForSeconds, WaitForEndOfFrame; see README).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,21 +15,12 @@ namespace UnityEngine
 
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-
 	// A running coroutine: resumed by Host.Step after Update (or at the frame's end for WaitForEndOfFrame).
 	public sealed class Coroutine : YieldInstruction
 	{
 		static readonly List<Coroutine> _Running = new List<Coroutine>();
 
 		internal readonly MonoBehaviour _Owner;
-		readonly IEnumerator _Routine;
 		readonly Stack<IEnumerator> _Stack = new Stack<IEnumerator>();
 		bool _Done;
 		int _Frame;                 // frame of the last yield: it waits at least until the next one
@@ -40,7 +31,6 @@ namespace UnityEngine
 		Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			_Owner = owner;
-			_Routine = routine;
 			_Stack.Push(routine);
 		}
 
@@ -111,11 +101,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopAll(MonoBehaviour owner, IEnumerator routine)
+		internal static void StopAll(MonoBehaviour owner)
 		{
 			foreach (var c in _Running.ToArray())
 			{
-				if (ReferenceEquals(c._Owner, owner) && (routine == null || c._Routine == routine)) c.Stop();
+				if (ReferenceEquals(c._Owner, owner)) c.Stop();
 			}
 		}
 

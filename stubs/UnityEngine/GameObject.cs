@@ -25,10 +25,6 @@ namespace UnityEngine
 			Host.All.Add(this);
 			Attach(new Transform());
 		}
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (var t in components) AddComponent(t);
-		}
 
 		public Transform transform { get { return _Transform; } }
 		public GameObject gameObject { get { return this; } }
@@ -73,10 +69,7 @@ namespace UnityEngine
 			if (type.IsDefined(typeof(DisallowMultipleComponent), true) && !ReferenceEquals(GetComponent(type), null)) return null;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (var req in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-				{
-					if (req != null && ReferenceEquals(GetComponent(req), null)) AddComponent(req);
-				}
+				if (r.m_Type0 != null && ReferenceEquals(GetComponent(r.m_Type0), null)) AddComponent(r.m_Type0);
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
 			Attach(c);
@@ -138,21 +131,6 @@ namespace UnityEngine
 		}
 
 		//--- find
-		public static GameObject Find(string name)
-		{
-			var parts = name.TrimStart('/');
-			int slash = parts.IndexOf('/');
-			string first = slash < 0 ? parts : parts.Substring(0, slash);
-			foreach (var go in Host.All.ToArray())
-			{
-				if (!go.IsLive || go.name != first) continue;
-				if (name.StartsWith("/") && !ReferenceEquals(go._Transform._Parent, null)) continue;
-				if (slash < 0) return go;
-				var t = go._Transform.Find(parts.Substring(slash + 1));
-				if (!ReferenceEquals(t, null) && t.gameObject.activeInHierarchy) return t.gameObject;
-			}
-			return null;
-		}
 		public static GameObject FindWithTag(string tag)
 		{
 			foreach (var go in Host.All.ToArray()) if (go.IsLive && go._Tag == tag) return go;

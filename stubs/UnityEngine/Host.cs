@@ -169,7 +169,7 @@ namespace UnityEngine
 				mb._Running = false;
 				Call(mb, "OnDisable", null);
 			}
-			if (!go.IsLive) Coroutine.StopAll(mb, null);
+			if (!go.IsLive) Coroutine.StopAll(mb);
 		}
 
 		internal static void RefreshTree(Transform t)
@@ -197,7 +197,7 @@ namespace UnityEngine
 				{
 					if (!(c is MonoBehaviour mb)) continue;
 					mb._Running = false;
-					Coroutine.StopAll(mb, null);
+					Coroutine.StopAll(mb);
 				}
 			}
 		}
@@ -224,7 +224,7 @@ namespace UnityEngine
 				}
 				if (mb != null)
 				{
-					Coroutine.StopAll(mb, null);
+					Coroutine.StopAll(mb);
 					if (mb._Awoken) Call(mb, "OnDestroy", null);
 				}
 				c._Destroyed = true;
@@ -255,7 +255,7 @@ namespace UnityEngine
 				foreach (var c in g._Components.ToArray())
 				{
 					if (!(c is MonoBehaviour mb)) continue;
-					Coroutine.StopAll(mb, null);
+					Coroutine.StopAll(mb);
 					if (mb._Awoken) Call(mb, "OnDestroy", null);
 				}
 			}
@@ -366,7 +366,6 @@ namespace UnityEngine
 			Application.Reset();
 			Resources.Reset();
 			LayerMask.Reset();
-			Handheld.Reset();
 			Debug.Reset();
 			Physics.Reset();
 		}

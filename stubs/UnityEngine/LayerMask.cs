@@ -9,10 +9,6 @@ namespace UnityEngine
 
 		static LayerMask() { Reset(); }
 
-		public int value;
-		public static implicit operator int(LayerMask mask) { return mask.value; }
-		public static implicit operator LayerMask(int value) { return new LayerMask { value = value }; }
-
 		public static int NameToLayer(string layerName)
 		{
 			int free = -1;

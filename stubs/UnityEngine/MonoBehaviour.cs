@@ -19,6 +19,5 @@ namespace UnityEngine
 			return Coroutine.Start(this, routine);
 		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null && ReferenceEquals(routine._Owner, this)) routine.Stop(); }
-		public void StopCoroutine(IEnumerator routine) { Coroutine.StopAll(this, routine); }
 	}
 }

@@ -1,15 +1,10 @@
-// Stand-in for Unity's UnityEngine.ParticleSystem (no particles: play state and the main module's values; see README).
+// Stand-in for Unity's UnityEngine.ParticleSystem (no particles: the main module's values; see README).
 namespace UnityEngine
 {
 	public class ParticleSystem : Component
 	{
 		float _StartRotation;
 		Color _StartColor = Color.white;
-		[System.NonSerialized] bool _Playing;
-
-		public bool isPlaying { get { return _Playing; } }
-		public void Play() { _Playing = true; }
-		public void Stop() { _Playing = false; }
 
 		public MainModule main { get { return new MainModule(this); } }
 

@@ -57,17 +57,12 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		public Vector3 point { get; internal set; }
 		public Vector3 normal { get; internal set; }
 	}
 
-	// What one side is told about a collision: the other side, and a contact whose normal points at this side.
+	// What one side is told about a collision: a contact whose normal points at this side.
 	public class Collision
 	{
-		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public GameObject gameObject { get { return collider.gameObject; } }
-		public Transform transform { get { return collider.transform; } }
 		public ContactPoint[] contacts { get; internal set; }
 	}
 
@@ -77,7 +72,7 @@ namespace UnityEngine
 		{
 			public Collider A, B;
 			public bool Trigger;
-			public Vector3 Point, Normal;    // Normal points from B to A
+			public Vector3 Normal;    // Normal points from B to A
 		}
 
 		static Dictionary<(int, int), Contact> _Contacts = new Dictionary<(int, int), Contact>();
@@ -135,7 +130,7 @@ namespace UnityEngine
 			int axis = depth.x <= depth.y && depth.x <= depth.z ? 0 : depth.y <= depth.z ? 1 : 2;
 			var normal = Vector3.zero;
 			normal[axis] = (amin[axis] + amax[axis]) >= (bmin[axis] + bmax[axis]) ? 1f : -1f;
-			var contact = new Contact { A = a, B = b, Trigger = trigger, Point = (lo + hi) * 0.5f, Normal = normal };
+			var contact = new Contact { A = a, B = b, Trigger = trigger, Normal = normal };
 			if (!trigger)
 			{
 				float share = da && db ? 0.5f : 1f;
@@ -164,13 +159,11 @@ namespace UnityEngine
 			}
 			Send(c.A, "OnCollision" + phase, new Collision
 			{
-				collider = c.B,
-				contacts = new[] { new ContactPoint { point = c.Point, normal = c.Normal } }
+				contacts = new[] { new ContactPoint { normal = c.Normal } }
 			});
 			Send(c.B, "OnCollision" + phase, new Collision
 			{
-				collider = c.A,
-				contacts = new[] { new ContactPoint { point = c.Point, normal = -c.Normal } }
+				contacts = new[] { new ContactPoint { normal = -c.Normal } }
 			});
 		}
 

@@ -17,7 +17,6 @@ namespace UnityEngine
 			if (asset is GameObject go) Host.MakeAsset(go);
 		}
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type type)
 		{

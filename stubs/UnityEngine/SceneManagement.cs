@@ -22,7 +22,6 @@ namespace UnityEngine.SceneManagement
 
 		public string name { get { return _Data?.Name; } }
 		public bool isLoaded { get { return _Data != null && _Data.Loaded; } }
-		public bool IsValid() { return _Data != null; }
 		public GameObject[] GetRootGameObjects()
 		{
 			var list = new List<GameObject>();
@@ -36,8 +35,6 @@ namespace UnityEngine.SceneManagement
 		public bool Equals(Scene other) { return _Data == other._Data; }
 		public override bool Equals(object other) { return other is Scene && Equals((Scene)other); }
 		public override int GetHashCode() { return _Data == null ? 0 : _Data.Handle; }
-		public static bool operator ==(Scene a, Scene b) { return a._Data == b._Data; }
-		public static bool operator !=(Scene a, Scene b) { return a._Data != b._Data; }
 	}
 
 	public static class SceneManager
@@ -53,17 +50,12 @@ namespace UnityEngine.SceneManagement
 		// Loads at the start of the next frame, as Unity does.
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { LoadSceneAsync(sceneName, mode); }
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
 		{
 			var op = new AsyncOperation();
 			Host.Post(() =>
 			{
-				if (!op.allowSceneActivation)
-				{
-					op.progress = 0.9f;
-					return false;
-				}
+				if (!op.allowSceneActivation) return false;
 				Host.LoadNow(sceneName, mode);
 				op.Complete();
 				return true;

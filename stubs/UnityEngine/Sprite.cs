@@ -6,7 +6,6 @@ namespace UnityEngine
 		public Texture2D texture { get; private set; }
 		public Rect rect { get; private set; }
 		public Vector2 pivot { get; private set; }
-		public float pixelsPerUnit { get; private set; } = 100f;
 		public Vector2[] vertices { get; private set; } = new Vector2[0];
 		public Vector2[] uv { get; private set; } = new Vector2[0];
 		public ushort[] triangles { get; private set; } = new ushort[0];
@@ -14,7 +13,7 @@ namespace UnityEngine
 		// A quad over rect of texture; pivot in 0..1 of the rect; vertices in world units.
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
 		{
-			var s = new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
+			var s = new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height) };
 			float x0 = -s.pivot.x / pixelsPerUnit, y0 = -s.pivot.y / pixelsPerUnit;
 			float x1 = x0 + rect.width / pixelsPerUnit, y1 = y0 + rect.height / pixelsPerUnit;
 			s.vertices = new[] { new Vector2(x0, y1), new Vector2(x1, y1), new Vector2(x0, y0), new Vector2(x1, y0) };

@@ -1,5 +1,5 @@
 // Stand-in for Unity's UnityEngine.SystemLanguage (the languages the game names; see README).
 namespace UnityEngine
 {
-	public enum SystemLanguage { Chinese, English, Japanese, ChineseSimplified, ChineseTraditional, Unknown }
+	public enum SystemLanguage { Chinese, English, Japanese, ChineseSimplified, ChineseTraditional }
 }

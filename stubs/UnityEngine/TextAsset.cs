@@ -11,7 +11,6 @@ namespace UnityEngine
 		public TextAsset(string text) { _Bytes = Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { _Bytes = bytes; }
 
-		public byte[] bytes { get { return (byte[])_Bytes.Clone(); } }
 		public string text
 		{
 			get

@@ -28,14 +28,11 @@ namespace UnityEngine
 			get { return ReferenceEquals(_Parent, null) ? _LocalRotation : _Parent.rotation * _LocalRotation; }
 			set { _LocalRotation = ReferenceEquals(_Parent, null) ? value : Quaternion.Inverse(_Parent.rotation) * value; }
 		}
-		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale
 		{
 			get { return ReferenceEquals(_Parent, null) ? _LocalScale : Vector3.Scale(_Parent.lossyScale, _LocalScale); }
 		}
 		public Vector3 forward { get { return rotation * Vector3.forward; } }
-		public Vector3 right { get { return rotation * Vector3.right; } }
-		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p)
 		{

@@ -28,7 +28,7 @@ namespace Tests.Jobs
 			Frames(25);
 			Assert.False(m.Blocks[1].gameObject.activeSelf);
 			Assert.Equal(FloorNo.Normal, m.Stage.Floor.GetNo(3, 1));
-			Assert.Equal(new Vector3(3.5f, 0.3f, 1.5f), GameObject.Find("Fx1(Clone)").transform.position);
+			Assert.Equal(new Vector3(3.5f, 0.3f, 1.5f), Object.FindObjectsOfType<ParticleSystem>().Single(x => x.name == "Fx1(Clone)").transform.position);
 			Assert.True(T4Match.Sounding(SoundManager.Se.Block));
 			// every block hears the break; only the one it names goes
 			Assert.True(m.Blocks[0].gameObject.activeSelf);

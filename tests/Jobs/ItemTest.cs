@@ -118,7 +118,7 @@ namespace Tests.Jobs
 			var m = T4Match.Play(null, 1, 1);
 			Give(m, ItemType.Skull);
 			Assert.All(m.Player.GetComponentsInChildren<SpriteRenderer>(), x => Assert.Equal(new Color(0.5f, 0, 1, 1), x.color));
-			T4Match.SwipeTo(Vector3.back);
+			T4Match.SwipeTo(-Vector3.forward);
 			Frames(10);
 			Assert.Equal(new Vector3(0, 0, 1), m.Player.GetComponent<Rigidbody>().velocity);
 			m.UntilStill();

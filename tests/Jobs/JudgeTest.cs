@@ -96,7 +96,7 @@ namespace Tests.Jobs
 			Assert.False(PhotonNetwork.inRoom);
 			Until(() => awards);
 			Until(() => player == null, 120);
-			Assert.NotNull(GameObject.Find(effect));
+			Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), x => x.name == effect);
 			NoErrors();
 		}
 

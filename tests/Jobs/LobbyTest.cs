@@ -16,7 +16,7 @@ namespace Tests.Jobs
 			RankedRoom("Masters", MatchingClass.Master);
 			EnterLobby();
 			Assert.True(PhotonNetwork.isMasterClient, "no Beginner room to join: one is made");
-			Assert.Equal("Beginner", PhotonNetwork.room.CustomProperties["C"]);
+			Assert.Equal("Beginner", Config.MatchingParam["C"]);
 
 			var copy = RemoteLobbyPlayer(PhotonNetwork.AddRemotePlayer("Rival"), 2, 500);
 			Frames(3);

@@ -39,7 +39,7 @@ namespace Tests.Jobs
 			TypeIn(ui.Input, "1234");
 			Click(ui.Decide);
 			Until(() => PhotonNetwork.inRoom);
-			Assert.Equal("1234", PhotonNetwork.room.CustomProperties["P"]);
+			Assert.Equal("1234", Config.GetPassword());
 			Assert.Equal("1234", SaveManager().Game.LocalBattle.Password);
 			Frames(2);
 			Assert.True(BtnStart.gameObject.activeSelf);

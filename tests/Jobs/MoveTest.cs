@@ -35,7 +35,7 @@ namespace Tests.Jobs
 			T4Match.SwipeTo(Vector3.right);
 			Frames(8);
 			Assert.True(m.Pos.x > 1.8f);                    // past the turning band of cell 1
-			T4Match.SwipeTo(Vector3.left);
+			T4Match.SwipeTo(-Vector3.right);
 			Assert.True(m.Player.GetComponent<Rigidbody>().velocity.x < 0);
 			m.UntilStill();
 			Assert.Equal(1.25f, m.Pos.x, 3);                // against the wall at x = 1

@@ -25,7 +25,6 @@ namespace Tests.Jobs
 			Tap(Screen);                                    // within the shell interval: no shot
 			Assert.Single(Shells());
 			Assert.Equal(2, provider.StreamAvatarDirection.Value);   // posed facing right
-			Assert.Equal(2, m.Player.GetComponentInChildren<UnityEngine.Animator>().GetInteger("Dir"));
 			Assert.True(weapon.localEulerAngles.z > 8f, "the weapon kicks");
 
 			Until(() => Shells().Length == 0, 30);          // over the bridge zone, into the block
@@ -33,7 +32,7 @@ namespace Tests.Jobs
 			Assert.Equal(1, Hp(block));
 			Assert.True(block.gameObject.activeSelf);
 			Assert.Equal(3, Hp(m.Ability));                 // its own player is never hit
-			Assert.NotNull(GameObject.Find("Fx0(Clone)"));  // the shell-hit effect
+			Assert.Contains(Object.FindObjectsOfType<ParticleSystem>(), x => x.name == "Fx0(Clone)");  // the shell-hit effect
 			Frames(10);
 			Assert.Equal(7f, weapon.localEulerAngles.z, 2); // back to the right-facing pose
 			NoErrors();

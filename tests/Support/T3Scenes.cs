@@ -143,7 +143,7 @@ namespace Tests
 		{
 			var prefab = Resources.Load<GameObject>("LobbyPlayer");
 			prefab.GetComponent<PhotonView>().ownerId = remote.ID;
-			var copy = UnityEngine.Object.Instantiate(prefab);
+			var copy = UnityEngine.Object.Instantiate(prefab, null);
 			prefab.GetComponent<PhotonView>().ownerId = 0;
 			Stream(copy.GetComponent<LobbyPlayer>(), remote.ID, 1, 1, 0, 1, stamp, exp);
 			return copy;
@@ -153,7 +153,7 @@ namespace Tests
 		protected static void Stream(NetworkAction target, params object[] data)
 		{
 			typeof(NetworkAction).GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(target, new object[] { new PhotonStream(false, data), new PhotonMessageInfo(null, PhotonNetwork.time, null) });
+				.Invoke(target, new object[] { new PhotonStream(false, data), new PhotonMessageInfo(null) });
 		}
 
 		/// <summary>An RPC of a NetworkAction sent by another client.</summary>
@@ -167,7 +167,7 @@ namespace Tests
 		{
 			PhotonNetwork.ConnectUsingSettings(Define.NetworkVersion);
 			Frames(1);
-			if (member) { PhotonNetwork.AddRemoteRoom("Other", null, 4); PhotonNetwork.JoinRoom("Other"); }
+			if (member) { PhotonNetwork.AddRemoteRoom("Other", null, 4); PhotonNetwork.JoinRandomRoom(); }
 			else { PhotonNetwork.CreateRoom(null, new RoomOptions { MaxPlayers = 4 }, null); }
 			Frames(1);
 			return Enumerable.Range(0, remotes).Select(i => PhotonNetwork.AddRemotePlayer("Rival" + i)).ToArray();

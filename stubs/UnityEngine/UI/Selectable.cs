@@ -57,18 +57,14 @@ namespace UnityEngine.UI
 		public class SliderEvent : UnityEvent<float> { }
 
 		float _Value;
-		float _MinValue;
-		float _MaxValue = 1f;
 
 		public SliderEvent onValueChanged { get; set; } = new SliderEvent();
-		public float minValue { get { return _MinValue; } set { _MinValue = value; Set(_Value); } }
-		public float maxValue { get { return _MaxValue; } set { _MaxValue = value; Set(_Value); } }
-		// Kept within minValue..maxValue; a change is sent to onValueChanged.
+		// Kept within 0..1; a change is sent to onValueChanged.
 		public virtual float value { get { return _Value; } set { Set(value); } }
 
 		void Set(float input)
 		{
-			float v = Mathf.Clamp(input, _MinValue, _MaxValue);
+			float v = Mathf.Clamp01(input);
 			if (v == _Value) return;
 			_Value = v;
 			onValueChanged.Invoke(v);
