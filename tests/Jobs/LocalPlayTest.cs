@@ -40,7 +40,7 @@ namespace Tests.Jobs
 			TypeIn(ui.Input, "1234");
 			Click(ui.Decide);
 			Until(() => PhotonNetwork.inRoom && !IsLoaded("Top"));
-			Assert.Equal("1234", PhotonNetwork.room.CustomProperties["P"]);
+			Assert.Equal("1234", Config.GetPassword());
 			Assert.Equal("1234", SaveManager().Game.LocalBattle.Password);
 			Frames(2);
 			Assert.Contains("Character/1", MyAvatar());
