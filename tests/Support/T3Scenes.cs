@@ -74,8 +74,6 @@ namespace Tests
 			var avatars = ScriptableObject.CreateInstance<DataAvatar>();
 			avatars.AvatarData = new List<AvatarAsset> {
 				new AvatarAsset { No = 1, AvatarParts = AvatarParts.Character }, new AvatarAsset { No = 1, AvatarParts = AvatarParts.Weapon } };
-			Prefab("Character/1", typeof(PrefabAvatar));
-			Prefab("Weapon/1", typeof(PrefabAvatar));
 			var stamps = ScriptableObject.CreateInstance<DataStamp>();
 			stamps.StampData = Enumerable.Range(1, 2).Select(i => new StampData { No = i }).ToList();
 			stamps.StampData.ForEach(x => Set(Prefab("Stamp/" + x.No, typeof(PrefabAvatar)).GetComponent<PrefabAvatar>(), "_Default", new Sprite { name = "Stamp" + x.No }));
