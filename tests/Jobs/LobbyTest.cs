@@ -1,7 +1,10 @@
+using System.Collections.Generic;
 using System.Linq;
+using UniRx;
 using UnityEngine;
 using UnityGame.App.Network;
 using UnityGame.Data;
+using UnityGame.Utility;
 using Xunit;
 
 namespace Tests.Jobs
@@ -34,8 +37,11 @@ namespace Tests.Jobs
 			Click(BtnLeave);
 			Frames(10);
 			Assert.True(PhotonNetwork.inRoom, "leaving is locked in the last seconds");
-			Until(() => ActiveScene() == "Game", 300);
-			Assert.False(PhotonNetwork.room.IsOpen);
+			Until(() => !PhotonNetwork.room.IsOpen, 300);
+			Frames(90);
+			Assert.NotEqual("Game", ActiveScene());
+			Rpc<LobbyController>(Controller, LobbyEvent.Ready, 2);
+			Until(() => ActiveScene() == "Game", 10);
 			NoErrors();
 		}
 
@@ -97,9 +103,13 @@ namespace Tests.Jobs
 			EnterLobby();
 			Assert.Equal("Beginners", PhotonNetwork.room.Name);
 			Assert.False(PhotonNetwork.isMasterClient);
+			var ready = new List<object>();
+			Controller.GetComponent<RPCReceiver>().ReceiveRPCAsObservable()
+				.Where(x => (LobbyEvent)x.Param1[0] == LobbyEvent.Ready).Subscribe(x => ready.Add(x.Param1[1]));
 
 			Rpc<LobbyController>(Controller, LobbyEvent.Fadeout);
 			Frames(60);
+			Assert.Equal(new object[] { 2 }, ready);
 			if (startComes) { Rpc<LobbyController>(Controller, LobbyEvent.Start); }
 			Frames(180);
 			Assert.Equal(startComes, PhotonNetwork.inRoom);

@@ -50,6 +50,7 @@ namespace Tests.Jobs
 			PhotonNetwork.AddRemotePlayer("Member");
 			Frames(1);
 			Click(BtnStart);
+			Rpc<LobbyController>(Controller, LobbyEvent.Ready, 2);
 			Until(() => ActiveScene() == "Game");
 			Assert.False(PhotonNetwork.room.IsOpen);
 			Assert.Equal(1, Config.StageId);
@@ -114,7 +115,9 @@ namespace Tests.Jobs
 			Frames(1);
 			Assert.Equal(shown, TextTime.text);
 			Assert.Equal(canLeave, BtnLeave.interactable);
-			Frames(60 * 12);
+			Frames(60 * 4);
+			for (var i = 2; i <= members + 1; i++) { Rpc<LobbyController>(Controller, LobbyEvent.Ready, i); }
+			Frames(60 * 8);
 			Assert.Equal(members == 3, ActiveScene() == "Game");
 			NoErrors();
 		}

@@ -76,7 +76,7 @@ namespace UnityGame.App.Network
                         _SteamEvent.OnNext(LobbyEvent.Fadeout);
                         FadeManager.Instance.BlackOut(0.5f, () =>
                         {
-                            RPC(PhotonTargets.AllBuffered, LobbyEvent.Ready, ID);
+                            RPC(PhotonTargets.AllBuffered, LobbyEvent.Ready, PhotonUtility.MyID);
                             // Each client waits TimeoutSec (3 s) after announcing Ready. If Start
                             // has not arrived by then, it disconnects and reports Error instead of
                             // loading.
@@ -103,10 +103,13 @@ namespace UnityGame.App.Network
                     }
                 );
 
-            // The array is sized once from the player count when Start runs and never resized.
-            // Only Ready RPCs carrying an ID from 1 to that count are recorded, because of the
-            // filter below.
+            // The array is sized again from the player count when the fade starts, one flag per
+            // player in the room then. Only Ready RPCs carrying an ID from 1 to that count are
+            // recorded, because of the filter below.
             var syncReady = new bool[PlayerCount];
+            ReceiveRPCAsObservable()
+                .Where(x => (LobbyEvent) x[0] == LobbyEvent.Fadeout)
+                .Subscribe(_ => { syncReady = new bool[PlayerCount]; });
             disposable.Disposable = this.UpdateAsObservable()
                 .Where(_ => IsMaster)
                 .Subscribe(_ =>
