@@ -32,28 +32,34 @@ namespace Tests.Jobs
 			CodelessIAPStoreListener.AddProduct("stamp3", "$0.99");
 			Make("Store", null, typeof(IAPListener), typeof(Purchase)).tag = "Purchase";
 			var bodies = Avatars(AvatarParts.Character, Rule(Type.Free), Rule(Type.Coin, 100), Rule(Type.RankBattle, 3), Rule(Type.LocalBattle, 2));
+			var weapons = Avatars(AvatarParts.Weapon, Rule(Type.Free), Rule(Type.Free));
+			bodies.AvatarData.AddRange(weapons.AvatarData);
 			var stamps = Stamps(Rule(Type.Free), Rule(Type.Video, 2), Rule(Type.Purchase, 0, "stamp3"));
 			var scene = SceneRoot<Customize>();
 			var canvas = scene.transform.Find("Canvas");
 			var avatar = Make("Avatar", Make("AvatarView", canvas).transform);
 			var stampImage = Make("Stamp", Make("StampView", canvas).transform, typeof(Image)).GetComponent<Image>();
-			var tabs = new[] { Button("Tab0", canvas), Button("Tab1", canvas) };
-			var roots = new[] { Make("Bodies", canvas), Make("Stamps", canvas) };
+			var tabs = new[] { Button("Tab0", canvas), Button("Tab1", canvas), Button("Tab2", canvas) };
+			var roots = new[] { Make("Bodies", canvas), Make("Weapons", canvas), Make("Stamps", canvas) };
 			roots.ToList().ForEach(x => x.SetActive(false));
 			var bodyList = List<AvatarPresenter>(roots[0].transform, Item<AvatarItem>("AvatarItem"), "_DataAvatar", bodies, "_AvatarParts", AvatarParts.Character);
-			var stampList = List<StampPresenter>(roots[1].transform, Item<StampCustomizeItem>("StampItem"), "_DataStamp", stamps);
+			var weaponList = List<AvatarPresenter>(roots[1].transform, Item<AvatarItem>("WeaponItem"), "_DataAvatar", weapons, "_AvatarParts", AvatarParts.Weapon);
+			var stampList = List<StampPresenter>(roots[2].transform, Item<StampCustomizeItem>("StampItem"), "_DataStamp", stamps);
 			Wire(scene, "_DataAvatar", bodies, "_DataStamp", stamps, "_BtnClose", Button("Close", canvas), "_Avatar", avatar, "_ImageStamp", stampImage,
 				"_TabContent", ListOf(tabs.Select((t, i) => Nested(typeof(Customize), "Content", "Tab", t, "Root", roots[i])).ToArray()));
 			scene.gameObject.SetActive(true);
 			Frames(3);
 
 			// The first tab shows the bodies; the equipped one says so. Body 2 (100 coins) is previewed, not sold for 50.
-			Assert.False(roots[1].activeSelf);
+			Assert.False(roots[2].activeSelf);
 			Assert.Equal("Equipped", Decide(bodyList).GetComponentInChildren<Text>().text);
 			Assert.True(Shows(avatar, "Character/1"));
+			// A second body tapped before the first has loaded is the one shown.
+			Click(Entries(bodyList)[2]);
 			Click(Entries(bodyList)[1]);
 			Frames(2);
 			Assert.True(Shows(avatar, "Character/2"));
+			Assert.False(Shows(avatar, "Character/3"));
 			Click(Decide(bodyList));
 			Assert.Equal(1, save.Game.Avatar.Ids[0]);
 			// After it, bodies unlocked by battle counts show their own: 3 of 3 ranked battles is enough, 1 of 2 local ones is not.
@@ -71,8 +77,17 @@ namespace Tests.Jobs
 			Assert.Equal(50, save.Coin);
 			Assert.Equal(2, Make("Reader", null, typeof(SaveManager)).GetComponent<SaveManager>().Game.Avatar.Ids[0]);
 
-			// The stamp tab: stamp 2 unlocks after two videos, stamp 3 is refused while unpaid.
+			// A weapon tapped, then a body before the weapon has loaded: the weapon comes first, with no body to hold it yet.
 			Click(tabs[1]);
+			Frames(3);
+			Click(Entries(weaponList)[1]);
+			Click(tabs[0]);
+			Click(Entries(bodyList)[0]);
+			Frames(2);
+			NoErrors();
+
+			// The stamp tab: stamp 2 unlocks after two videos, stamp 3 is refused while unpaid.
+			Click(tabs[2]);
 			Frames(3);
 			Assert.False(avatar.transform.parent.gameObject.activeSelf);
 			var items = Entries(stampList);

@@ -145,9 +145,10 @@ namespace UnityGame.App.Presenter
 				var ap = (int)parts;
 				var apd = this._AvatarPartsData[ap] = this._AvatarPartsData[ap] ?? new AvatarPartsData();
 
-				// The old objects are cleared before the null check, so loading null data removes
-				// the part.
+				// The old objects are cleared, and a load still pending dropped, before the null
+				// check, so loading null data removes the part.
 				apd.Destroy();
+				apd.Dispose();
 
 				if (data == null) { return; }
 
@@ -209,15 +210,16 @@ namespace UnityGame.App.Presenter
 					});
 			});
 
-			// Head, hands and legs are rebuilt on every Character emission. Weapon and OptionBody
-			// loads re-emit Character, because hand sprites, offsets and rotations depend on them.
+			// Head, hands and legs are rebuilt on every Character emission once the character has
+			// loaded. Weapon and OptionBody loads re-emit Character, because hand sprites, offsets
+			// and rotations depend on them.
 			// The rebuild ends by emitting OptionFace so the face is placed again against the new
 			// body.
 			loadStream
 				.Where(x => x == AvatarParts.Character)
 				.Subscribe(_ =>
 				{
-					var sprite = this._AvatarPartsData[0].PrefabAvatar.CharacterHead(DirectionType.Default);
+					var sprite = this._AvatarPartsData[0].PrefabAvatar?.CharacterHead(DirectionType.Default);
 
 					if (sprite == null) { return; }
 
