@@ -159,5 +159,19 @@ namespace Tests.Jobs
 			Assert.Equal(type == Type.Coin && unlocks ? 0 : coins, save.Coin);
 			NoErrors();
 		}
+
+		[Fact]
+		public void AListWhoseEquippedPartIsNotOfferedOpensWithNothingSelectedAndStillSells()
+		{
+			Managers();
+			var save = SaveManager.Instance;
+			save.Game.Avatar.Ids[1] = 9;
+			var list = Weapons(Rule(Type.Free), Rule(Type.Coin, 100));
+			save.Coin = 100;
+			Click(Entries(list)[1]);
+			Click(Decide(list));
+			Assert.Equal(2, save.Game.Avatar.Ids[1]);
+			NoErrors();
+		}
 	}
 }

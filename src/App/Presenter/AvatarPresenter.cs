@@ -89,7 +89,7 @@ namespace UnityGame.App.Presenter
 
 
 						// The equipped piece starts selected; if no item matches the saved No,
-						// selecting stays null and line 196 throws.
+						// selecting stays null and the list opens with nothing selected.
 						if (saveAvatar.Ids[(int)this._AvatarParts] == x.No)
 						{
 							selecting = item;
@@ -119,7 +119,7 @@ namespace UnityGame.App.Presenter
 							stream.OnNext(selecting);
 						});
 
-                    UpdateDecideButton(selecting.AvatarData.ReleaseData, selecting.AvatarData.No, saveAvatar.Ids[(int)this._AvatarParts]);
+                    if (selecting) UpdateDecideButton(selecting.AvatarData.ReleaseData, selecting.AvatarData.No, saveAvatar.Ids[(int)this._AvatarParts]);
 
                 })
 				.AddTo(this);
@@ -185,6 +185,7 @@ namespace UnityGame.App.Presenter
 			// コイン変動時
 			SaveManager.Instance.StreamCoin
 				.Where(_ => _Parent.gameObject.activeInHierarchy)
+				.Where(_ => (bool)selecting)
 				.Subscribe(_ =>
 				{
                     // Coin changes can alter whether the selection is affordable, so the button is
