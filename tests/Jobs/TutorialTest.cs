@@ -25,15 +25,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void TutorialTeachesMovingAndShootingThenSavesItDoneAndGoesOnThroughTopToTheLobby()
 		{
-			Mgr = Managers();
-			SaveManager.Instance.Game.PlayerName = "Pen";
-			SaveManager.Instance.Game.BattleLog.CoinTotal = 500;
-			RegisterTop();
-			RegisterTutorial();
-			UnityEngine.SceneManagement.SceneManager.LoadScene("Top");
-			Frames(2);
-			Click(Object.FindObjectOfType<Top>().transform.Find("Battle").GetComponent<Button>());
-			Until(() => Player != null);
+			EnterTutorial();
 
 			Assert.Equal(new[] { "Welcome! Let's learn how to play.", "Swipe up to move forward.", "Follow the arrow to the marker." }, Read(0));
 			Move(Vector3.right);
@@ -57,6 +49,30 @@ namespace Tests.Jobs
 			Assert.Equal(MatchingClass.Master, Config.MatchingClass);
 			Assert.Equal(10f, Camera.position.x);
 			NoErrors();
+		}
+
+		[Fact]
+		public void APlayerWithNoInfoPanelIsDefeatedByAHit()
+		{
+			EnterTutorial();
+			((UnityGame.App.Action.Collision.ICollisionReceiver)Player.GetComponent<ActorTutorial>()).OnHit(new UnityGame.App.Action.Collision.HitParam(2, 1, Camera));
+			Frames(30);
+			Assert.False(Player.activeSelf);
+			NoErrors();
+		}
+
+		/// <summary>From Top, as a first Battle does.</summary>
+		void EnterTutorial()
+		{
+			Mgr = Managers();
+			SaveManager.Instance.Game.PlayerName = "Pen";
+			SaveManager.Instance.Game.BattleLog.CoinTotal = 500;
+			RegisterTop();
+			RegisterTutorial();
+			UnityEngine.SceneManagement.SceneManager.LoadScene("Top");
+			Frames(2);
+			Click(Object.FindObjectOfType<Top>().transform.Find("Battle").GetComponent<Button>());
+			Until(() => Player != null);
 		}
 
 		/// <summary>Taps through the pages of a message window, returning the pages seen.</summary>

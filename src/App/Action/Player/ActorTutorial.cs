@@ -147,7 +147,7 @@ namespace UnityGame.App.Action.Player
                 LeanTween.alpha( this.gameObject, 0.0f, 0.3f ).setOnComplete( () => this.gameObject.SetActive( false ) );
 
                 // プレイヤー情報
-                _PlayerInfo.SetActive( false );
+                if( _PlayerInfo ) _PlayerInfo.SetActive( false );
 
                 // 撃破SE再生
                 Manager.SoundManager.Instance?.PlaySe( Manager.SoundManager.Se.Kill );
@@ -169,7 +169,7 @@ namespace UnityGame.App.Action.Player
             }
 
             // メータをセット
-            _PlayerInfo.GetComponent<UnityGame.App.Action.Presenter.PlayerInfo>().SetValue( (float)_Vitality / (float)_VitalityMax );
+            if( _PlayerInfo ) _PlayerInfo.GetComponent<UnityGame.App.Action.Presenter.PlayerInfo>().SetValue( (float)_Vitality / (float)_VitalityMax );
         }
     }
 }
