@@ -1,5 +1,10 @@
+using System.Reflection;
 using UnityEngine;
 using UnityGame.App;
+using UnityGame.App.Action;
+using UnityGame.App.Action.Player;
+using UnityGame.Utility;
+using Animator = UnityGame.App.Action.Player.Animator;
 using Xunit;
 
 namespace Tests.Jobs
@@ -51,6 +56,27 @@ namespace Tests.Jobs
 			ground.size = new Vector3(10, 1, 10);
 			m.UntilStill();
 			Assert.Equal(new Vector2Int(2, 1), m.Cell);     // stopped by the block at (3, 1) only
+		}
+
+		[Fact]
+		public void ARivalsCopyWithNoAnimatorTurnsToTheDirectionItsOwnerSends()
+		{
+			T4Match.Build(T4Match.Floor, 1, 0);
+			PhotonNetwork.ConnectUsingSettings("1");
+			Frames(1);
+			PhotonNetwork.CreateRoom("Room");
+			Frames(1);
+			var rival = PhotonNetwork.AddRemotePlayer("Rival");
+			var prefab = Resources.Load<GameObject>("Player");
+			Set(prefab.GetComponent<Animator>(), "_Animator", null);
+			prefab.GetComponent<PhotonView>().ownerId = rival.ID;
+			var copy = Object.Instantiate(prefab, null);
+			copy.GetComponent<RPCReceiver>().OnReceiveRPC(typeof(Actor).ToString(), new object[] { 0, 2, 1, 1, 0, 0 });
+			Frames(2);
+			typeof(NetworkAction).GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.NonPublic)
+				.Invoke(copy.GetComponent<Animator>(), new object[] { new PhotonStream(false, new object[] { Vector3.right, 2f }), new PhotonMessageInfo(rival) });
+			Assert.Equal(2, copy.GetComponent<Provider>().StreamAvatarDirection.Value);
+			NoErrors();
 		}
 	}
 }

@@ -383,7 +383,7 @@ namespace UnityGame.App.Action.Player
                     {
                         update(direction, speed);
                     }
-                    _Animator.speed = speed;
+                    if (_Animator) _Animator.speed = speed;
                 });
         }
     }
