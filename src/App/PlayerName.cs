@@ -21,7 +21,7 @@ namespace UnityGame.App
             if (save == null)
                 return;
 
-            save.Game.ObserveEveryValueChanged(x => x.PlayerName).Subscribe(x => txt.text = x);
+            save.Game.ObserveEveryValueChanged(x => x.PlayerName).Subscribe(x => txt.text = x).AddTo(this);
         }
     }
 }

@@ -243,6 +243,7 @@ namespace UnityGame.Develop
 		private void Start()
 		{
 			_OldTime = Time.realtimeSinceStartup;
+			_Canvas = GetComponentInChildren<Canvas>();
 
 			SetSetting();
 		}

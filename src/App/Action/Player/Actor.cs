@@ -143,7 +143,8 @@ namespace UnityGame.App.Action.Player {
 				.Where(x => x == Judge.Event.Win)
 				.Subscribe(_ => {
 					_StreamStop?.OnNext(Unit.Default);
-				});
+				})
+				.AddTo(this);
 
 			ReceiveRPCAsObservable()
 				.Where(x => (EventId)x[0] == EventId.DeadKill)
