@@ -1,9 +1,6 @@
-using System.Reflection;
 using UnityEngine;
 using UnityGame.App;
-using UnityGame.App.Action;
 using UnityGame.App.Action.Player;
-using UnityGame.Utility;
 using Animator = UnityGame.App.Action.Player.Animator;
 using Xunit;
 
@@ -62,19 +59,14 @@ namespace Tests.Jobs
 		public void ARivalsCopyWithNoAnimatorTurnsToTheDirectionItsOwnerSends()
 		{
 			T4Match.Build(T4Match.Floor, 1, 0);
-			PhotonNetwork.ConnectUsingSettings("1");
-			Frames(1);
-			PhotonNetwork.CreateRoom("Room");
-			Frames(1);
-			var rival = PhotonNetwork.AddRemotePlayer("Rival");
+			var rival = T3Scenes.InRoom(1)[0];
 			var prefab = Resources.Load<GameObject>("Player");
 			Set(prefab.GetComponent<Animator>(), "_Animator", null);
 			prefab.GetComponent<PhotonView>().ownerId = rival.ID;
 			var copy = Object.Instantiate(prefab, null);
-			copy.GetComponent<RPCReceiver>().OnReceiveRPC(typeof(Actor).ToString(), new object[] { 0, 2, 1, 1, 0, 0 });
+			T3Scenes.Rpc<Actor>(copy.transform, 0, 2, 1, 1, 0, 0);
 			Frames(2);
-			typeof(NetworkAction).GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.NonPublic)
-				.Invoke(copy.GetComponent<Animator>(), new object[] { new PhotonStream(false, new object[] { Vector3.right, 2f }), new PhotonMessageInfo(rival) });
+			T3Scenes.Stream(copy.GetComponent<Animator>(), Vector3.right, 2f);
 			Assert.Equal(2, copy.GetComponent<Provider>().StreamAvatarDirection.Value);
 			NoErrors();
 		}

@@ -162,20 +162,20 @@ namespace Tests
 		}
 
 		/// <summary>What the owner's OnPhotonSerializeView wrote, read by this copy.</summary>
-		protected static void Stream(NetworkAction target, params object[] data)
+		internal static void Stream(NetworkAction target, params object[] data)
 		{
 			typeof(NetworkAction).GetMethod("OnPhotonSerializeView", BindingFlags.Instance | BindingFlags.NonPublic)
 				.Invoke(target, new object[] { new PhotonStream(false, data), new PhotonMessageInfo(null) });
 		}
 
 		/// <summary>An RPC of a NetworkAction sent by another client.</summary>
-		protected static void Rpc<T>(Component target, params object[] args)
+		internal static void Rpc<T>(Component target, params object[] args)
 		{
 			target.GetComponent<RPCReceiver>().OnReceiveRPC(typeof(T).ToString(), args);
 		}
 
 		/// <summary>Connects and makes a room with remote players, or joins a room made by another client.</summary>
-		protected static PhotonPlayer[] InRoom(int remotes, bool member = false)
+		internal static PhotonPlayer[] InRoom(int remotes, bool member = false)
 		{
 			PhotonNetwork.ConnectUsingSettings(Define.NetworkVersion);
 			Frames(1);
