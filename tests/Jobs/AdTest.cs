@@ -11,7 +11,7 @@ using Interstitial = UnityGame.App.Presenter.AdInterstitial;
 
 namespace Tests.Jobs
 {
-	public class AdTest : T2Scenes
+	public class AdTest : ManagerScenes
 	{
 		[Fact]
 		public void AVideoGivesFreeCoinsOnceATapAndScenesShowOrHideTheBanner()

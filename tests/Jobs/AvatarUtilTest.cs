@@ -5,7 +5,7 @@ using UnityGame.App;
 using UnityGame.App.Presenter;
 using UnityGame.Data;
 using Xunit;
-using static Tests.T6Scenes;
+using static Tests.CustomizeScenes;
 using T = UnityGame.Data.ParameterType;
 using D = UnityGame.Data.DirectionType;
 

@@ -12,7 +12,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void TheStageIsPlacedAndAShotBlockTurnsItsCellToNormal()
 		{
-			var m = T4Match.Play();
+			var m = SoloMatch.Play();
 			var stage = m.Stage.transform.Cast<Transform>().ToList();
 			Assert.Equal(new[] { "Basic(Clone)", "Stage/Basic/DesignGrass(Clone)", "Gimmick/102(Clone)" }, stage.Take(3).Select(t => t.name));
 			Assert.Equal(new Vector3(2, 0, 1), stage[2].position);
@@ -29,7 +29,7 @@ namespace Tests.Jobs
 			Assert.False(m.Blocks[1].gameObject.activeSelf);
 			Assert.Equal(FloorNo.Normal, m.Stage.Floor.GetNo(3, 1));
 			Assert.Equal(new Vector3(3.5f, 0.3f, 1.5f), Object.FindObjectsOfType<ParticleSystem>().Single(x => x.name == "Fx1(Clone)").transform.position);
-			Assert.True(T4Match.Sounding(SoundManager.Se.Block));
+			Assert.True(SoloMatch.Sounding(SoundManager.Se.Block));
 			// every block hears the break; only the one it names goes
 			Assert.True(m.Blocks[0].gameObject.activeSelf);
 			Assert.Equal(FloorNo.Block, m.Stage.Floor.GetNo(5, 1));
@@ -40,7 +40,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void ABrokenBlockLeavesACellThatIsNoLongerABlockAsItIs()
 		{
-			var m = T4Match.Play();
+			var m = SoloMatch.Play();
 			m.Stage.Floor.SetNo(3, 1, FloorNo.Break);
 			Tap(new Vector3(300, 500, 0));
 			Frames(25);

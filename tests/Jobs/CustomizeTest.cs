@@ -8,7 +8,7 @@ using UnityGame.App.Presenter;
 using UnityGame.App.Scene;
 using UnityGame.Data;
 using Xunit;
-using static Tests.T6Scenes;
+using static Tests.CustomizeScenes;
 using Category = UnityGame.App.ReleaseId.CategoryId;
 using Type = UnityGame.App.ReleaseData.ReleaseType;
 

@@ -8,7 +8,7 @@ using UnityGame.App.Action.Object;
 using UnityGame.Data;
 using UnityGame.Develop;
 using Xunit;
-using static Tests.T6Scenes;
+using static Tests.CustomizeScenes;
 using Logger = UnityGame.Develop.Logger;
 
 namespace Tests.Jobs

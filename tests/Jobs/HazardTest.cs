@@ -9,7 +9,7 @@ using UnityGame.App.Action.Player;
 using UnityGame.App.Network;
 using UnityGame.Data;
 using Xunit;
-using static Tests.T5Scenes;
+using static Tests.StageScenes;
 
 namespace Tests.Jobs
 {

@@ -24,14 +24,14 @@ namespace Tests.Jobs
 		}
 
 		/// What the master does: an item set up for this player shows up where the player stands.
-		static void Give(T4Match m, ItemType type)
+		static void Give(SoloMatch m, ItemType type)
 		{
 			m.Items[0].Setup(type, -1);
 			m.Items[0].GetComponent<RPCReceiver>().OnReceiveRPC(typeof(Item).ToString(), new object[] { 1, m.Pos });
 			Frames(2);
 		}
 
-		static float Stat(T4Match m, ItemType type)
+		static float Stat(SoloMatch m, ItemType type)
 		{
 			switch (type)
 			{
@@ -46,7 +46,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void ItemsAppearFromBrokenBlocksAndGoToTheFirstTaker()
 		{
-			var m = T4Match.Play(null, 1, 2, new ItemSetData { Type = ItemType.MoveUp, Num = 1 }, new ItemSetData { Type = ItemType.AttackUp, Num = 1 });
+			var m = SoloMatch.Play(null, 1, 2, new ItemSetData { Type = ItemType.MoveUp, Num = 1 }, new ItemSetData { Type = ItemType.AttackUp, Num = 1 });
 			var huds = new[] { HudOf(ItemType.MoveUp), HudOf(ItemType.AttackUp) };
 			var near = m.Items.Single(x => x.BlockViewID == 1);             // under the block at (3, 1)
 			var far = m.Items.Single(x => x.BlockViewID == 2);
@@ -57,16 +57,16 @@ namespace Tests.Jobs
 			Frames(25);
 			Assert.Equal(new Vector3(3.5f, 0, 1.5f), near.transform.position);
 			Assert.True(near.transform.GetChild(0).gameObject.activeSelf);
-			T4Match.SwipeTo(Vector3.right);                                 // over it, up to the block at (5, 1)
+			SoloMatch.SwipeTo(Vector3.right);                                 // over it, up to the block at (5, 1)
 			m.UntilStill();
 			Assert.False(near.transform.GetChild(0).gameObject.activeSelf);
-			Assert.True(T4Match.Sounding(SoundManager.Se.Item));
+			Assert.True(SoloMatch.Sounding(SoundManager.Se.Item));
 
 			Tap(Screen);
 			Frames(25);
 			// another player's request reaches the master first
 			far.GetComponent<RPCReceiver>().OnReceiveRPC(typeof(Item).ToString(), new object[] { 3, 2 });
-			T4Match.SwipeTo(Vector3.right);
+			SoloMatch.SwipeTo(Vector3.right);
 			m.UntilStill();
 			Assert.Equal(new Vector2Int(5, 1), m.Cell);                     // walked over it for nothing
 
@@ -87,7 +87,7 @@ namespace Tests.Jobs
 		[InlineData(ItemType.VitalUp, 2, 4f)]           // vitality up to its Max
 		public void EachPowerUpAddsItsStepUpToItsCap(ItemType type, int count, float value)
 		{
-			var m = T4Match.Play(null, 1, 1);
+			var m = SoloMatch.Play(null, 1, 1);
 			for (var i = 0; i < count; i++) { Give(m, type); }
 			Assert.Equal(value, Stat(m, type), 3);
 			Assert.Equal(count, m.Ability.GetHudData(type).Param0);
@@ -96,7 +96,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void AStarGivesFullPowerForItsTimeAndEndsTheSkull()
 		{
-			var m = T4Match.Play(null, 1, 1);
+			var m = SoloMatch.Play(null, 1, 1);
 			Give(m, ItemType.Skull);
 			Give(m, ItemType.Star);
 			Assert.Equal(new[] { 4f, 0.8f, 0.3f, 3f }, new[] { ItemType.MoveUp, ItemType.ShellLifeUp, ItemType.ShellNumUp, ItemType.AttackUp }.Select(x => Stat(m, x)));
@@ -115,14 +115,14 @@ namespace Tests.Jobs
 		[Fact]
 		public void ASkullSlowsAndReversesTheSwipesForItsTime()
 		{
-			var m = T4Match.Play(null, 1, 1);
+			var m = SoloMatch.Play(null, 1, 1);
 			Give(m, ItemType.Skull);
 			Assert.All(m.Player.GetComponentsInChildren<SpriteRenderer>(), x => Assert.Equal(new Color(0.5f, 0, 1, 1), x.color));
-			T4Match.SwipeTo(-Vector3.forward);
+			SoloMatch.SwipeTo(-Vector3.forward);
 			Frames(10);
 			Assert.Equal(new Vector3(0, 0, 1), m.Player.GetComponent<Rigidbody>().velocity);
 			m.UntilStill();
-			T4Match.SwipeTo(Vector3.right);             // the skull is over by now
+			SoloMatch.SwipeTo(Vector3.right);             // the skull is over by now
 			Frames(10);
 			Assert.Equal(new Vector3(2, 0, 0), m.Player.GetComponent<Rigidbody>().velocity);
 		}
@@ -131,7 +131,7 @@ namespace Tests.Jobs
 		public void TheSkullAndTheStarHideUnderFreeBlocksWhenFewAreLeft()
 		{
 			var floor = new[] { new[] { 1, 1, 1, 1, 1, 1 }, new[] { 1, 0, 2, 2, 2, 2 }, new[] { 2, 2, 2, 2, 2, 1 } };
-			var m = T4Match.Play(floor, 1, 4, new ItemSetData { Type = ItemType.MoveUp, Num = 1 }, new ItemSetData { Type = ItemType.Star, Num = 1 }, new ItemSetData { Type = ItemType.Skull, Num = 1 });
+			var m = SoloMatch.Play(floor, 1, 4, new ItemSetData { Type = ItemType.MoveUp, Num = 1 }, new ItemSetData { Type = ItemType.Star, Num = 1 }, new ItemSetData { Type = ItemType.Skull, Num = 1 });
 			var star = m.Items.Single(x => x.ItemType == ItemType.Star);
 			var skull = m.Items.Single(x => x.ItemType == ItemType.Skull);
 			Assert.Equal(ItemType.None, m.Items[3].ItemType);          // three asked for, four to give

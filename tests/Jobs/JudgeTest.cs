@@ -113,7 +113,7 @@ namespace Tests.Jobs
 		{
 			var players = Room(4);
 			var judge = MakeJudge();
-			var rpcs = T5Scenes.Rpcs<Judge>(judge.gameObject);
+			var rpcs = StageScenes.Rpcs<Judge>(judge.gameObject);
 			var rank = 0;
 			judge.StreamRank.Subscribe(x => rank = x);
 			Frames(2);

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-	public class LobbyTest : T3Scenes
+	public class LobbyTest : LobbyScenes
 	{
 		[Fact]
 		public void RankedLobbyShowsEachPlayerCountsDownPicksAStageAndLoadsTheGame()

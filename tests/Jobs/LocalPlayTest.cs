@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-	public class LocalPlayTest : T3Scenes
+	public class LocalPlayTest : LobbyScenes
 	{
 		[Fact]
 		public void TheLeaderPicksAStageAndAPasswordHostsAndStartsTheMatchWithAMember()

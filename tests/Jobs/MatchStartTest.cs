@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-	public class MatchStartTest : T3Scenes
+	public class MatchStartTest : LobbyScenes
 	{
 		float _Start = -1f;
 		bool _Playing;

@@ -11,15 +11,15 @@ namespace Tests.Jobs
 		[Fact]
 		public void SwipesMoveThePlayerTurnAtOpenCellsAndWallsStopIt()
 		{
-			var m = T4Match.Build(T4Match.Floor, 1, 0);
-			T4Match.SwipeTo(Vector3.right);                 // during the countdown: ignored
+			var m = SoloMatch.Build(SoloMatch.Floor, 1, 0);
+			SoloMatch.SwipeTo(Vector3.right);                 // during the countdown: ignored
 			Until(() => m.Playing, 400);
 			Frames(30);
 			Assert.Equal(new Vector3(1.5f, 0, 1.5f), m.Pos);
 
-			T4Match.SwipeTo(Vector3.forward);               // up the open column x = 1
+			SoloMatch.SwipeTo(Vector3.forward);               // up the open column x = 1
 			Frames(20);
-			T4Match.SwipeTo(Vector3.right);                 // (2, 2) is a wall: kept for (2, 3)
+			SoloMatch.SwipeTo(Vector3.right);                 // (2, 2) is a wall: kept for (2, 3)
 			Frames(40);
 			Assert.True(m.Player.transform.Find("Glide2(Clone)").gameObject.activeSelf, "the trail to the right shows");
 			m.UntilStill();
@@ -33,11 +33,11 @@ namespace Tests.Jobs
 		[Fact]
 		public void AReverseSwipeTurnsBackAtOnceAnywhereInACell()
 		{
-			var m = T4Match.Play();
-			T4Match.SwipeTo(Vector3.right);
+			var m = SoloMatch.Play();
+			SoloMatch.SwipeTo(Vector3.right);
 			Frames(8);
 			Assert.True(m.Pos.x > 1.8f);                    // past the turning band of cell 1
-			T4Match.SwipeTo(-Vector3.right);
+			SoloMatch.SwipeTo(-Vector3.right);
 			Assert.True(m.Player.GetComponent<Rigidbody>().velocity.x < 0);
 			m.UntilStill();
 			Assert.Equal(1.25f, m.Pos.x, 3);                // against the wall at x = 1
@@ -46,8 +46,8 @@ namespace Tests.Jobs
 		[Fact]
 		public void TheGroundUnderThePlayerDoesNotStopIt()
 		{
-			var m = T4Match.Play();
-			T4Match.SwipeTo(Vector3.right);
+			var m = SoloMatch.Play();
+			SoloMatch.SwipeTo(Vector3.right);
 			var ground = Make("Ground", null, typeof(BoxCollider)).GetComponent<BoxCollider>();
 			ground.center = new Vector3(3, -0.45f, 2);      // 0.05 into the moving player's feet
 			ground.size = new Vector3(10, 1, 10);
@@ -58,15 +58,15 @@ namespace Tests.Jobs
 		[Fact]
 		public void ARivalsCopyWithNoAnimatorTurnsToTheDirectionItsOwnerSends()
 		{
-			T4Match.Build(T4Match.Floor, 1, 0);
-			var rival = T3Scenes.InRoom(1)[0];
+			SoloMatch.Build(SoloMatch.Floor, 1, 0);
+			var rival = LobbyScenes.InRoom(1)[0];
 			var prefab = Resources.Load<GameObject>("Player");
 			Set(prefab.GetComponent<Animator>(), "_Animator", null);
 			prefab.GetComponent<PhotonView>().ownerId = rival.ID;
 			var copy = Object.Instantiate(prefab, null);
-			T3Scenes.Rpc<Actor>(copy.transform, 0, 2, 1, 1, 0, 0);
+			LobbyScenes.Rpc<Actor>(copy.transform, 0, 2, 1, 1, 0, 0);
 			Frames(2);
-			T3Scenes.Stream(copy.GetComponent<Animator>(), Vector3.right, 2f);
+			LobbyScenes.Stream(copy.GetComponent<Animator>(), Vector3.right, 2f);
 			Assert.Equal(2, copy.GetComponent<Provider>().StreamAvatarDirection.Value);
 			NoErrors();
 		}

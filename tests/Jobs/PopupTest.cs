@@ -13,7 +13,7 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-	public class PopupTest : T2Scenes
+	public class PopupTest : ManagerScenes
 	{
 		static readonly string[] Buttons = { "Left", "Right", "Center" };
 

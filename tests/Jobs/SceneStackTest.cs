@@ -9,7 +9,7 @@ using SceneManager = UnityGame.App.Manager.SceneManager;
 
 namespace Tests.Jobs
 {
-	public class SceneStackTest : T1Scenes
+	public class SceneStackTest : TitleScenes
 	{
 		/// <summary>Registers a scene of the given class with one Changer button to another scene.</summary>
 		static void Register<T>(string to, bool single) where T : Base

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-	public class SettingTest : T1Scenes
+	public class SettingTest : TitleScenes
 	{
 		/// <summary>One row of the settings list: a SettingContent of the given kind with its button.</summary>
 		static Button Row(Transform canvas, string content)

@@ -18,7 +18,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void ATapFiresAShellThatHitsAndTheAvatarTurnsAndKicks()
 		{
-			var m = T4Match.Play(blockHp: 2);
+			var m = SoloMatch.Play(blockHp: 2);
 			var provider = m.Player.GetComponent<Provider>();
 			var weapon = provider.Avatar.Weapon.transform;
 			Tap(Screen);
@@ -41,7 +41,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void HoldingFiresAtTheShellInterval()
 		{
-			var m = T4Match.Play(blockHp: 5);
+			var m = SoloMatch.Play(blockHp: 5);
 			Host.SetMouse(true, Screen);
 			Frames(75);                                     // 1.25 s: shots at 0.5 s and 1.0 s
 			Host.SetMouse(false, Screen);
@@ -52,7 +52,7 @@ namespace Tests.Jobs
 		[Fact]
 		public void AShellEndsWhenItsLifeIsOver()
 		{
-			var m = T4Match.Play();
+			var m = SoloMatch.Play();
 			Tap(Screen);                                    // breaks the block at (3, 1)
 			Frames(30);
 			Tap(Screen);                                    // 0.4 s of life reach x = 3.5

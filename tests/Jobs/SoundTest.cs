@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-	public class SoundTest : T2Scenes
+	public class SoundTest : ManagerScenes
 	{
 		[Fact]
 		public void SoundPlaysEachScenesBgmAndTheStageDesignsAndSeAsTheSettingsAllow()

@@ -11,7 +11,7 @@ using SceneManager = UnityGame.App.Manager.SceneManager;
 
 namespace Tests.Jobs
 {
-	public class TopTest : T1Scenes
+	public class TopTest : TitleScenes
 	{
 		[Fact]
 		public void TitleShowsTheAvatarAsksANewPlayerForANameAndSendsBattleToTheTutorialFirst()

@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Tests.Jobs
 {
-	public class TutorialTest : T2Scenes
+	public class TutorialTest : ManagerScenes
 	{
 		GameObject Player;
 		GameObject[] Windows;

@@ -11,9 +11,9 @@ using UnityGame.Core.UI;
 namespace Tests
 {
 	/// <summary>
-	/// Scene pieces of t2's tests: sound clips, popups kept with the managers.
+	/// Scene pieces of the sound, popup, ad and tutorial tests: sound clips, popups kept with the managers.
 	/// </summary>
-	public abstract class T2Scenes : GameTest
+	public abstract class ManagerScenes : GameTest
 	{
 		protected GameObject Mgr;
 

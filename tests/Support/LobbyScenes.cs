@@ -21,7 +21,7 @@ namespace Tests
 	/// Scenes of the lobby, local play and match start tests: the Lobby (two player frames), the Game's
 	/// Standby and Countdown, and the parts the other clients and the server play; Top is the title's.
 	/// </summary>
-	public abstract class T3Scenes : T1Scenes
+	public abstract class LobbyScenes : TitleScenes
 	{
 		/// Stage 1 mini (Beginner, Intermediate), 2 (Beginner), 3 (Master), 4 mini (Master); local play lists 2 then 1.
 		protected readonly DataStage Stages;
@@ -32,7 +32,7 @@ namespace Tests
 		protected Text TextTime;
 		protected List<LobbyFrame> Slots = new List<LobbyFrame>();
 
-		protected T3Scenes()
+		protected LobbyScenes()
 		{
 			Stages = ScriptableObject.CreateInstance<DataStage>();
 			Titles = ScriptableObject.CreateInstance<DataTitleofRank>();
@@ -191,7 +191,7 @@ namespace Tests
 			Config.StageId = 2;
 			Standby standby = null;
 			Countdown cd = null;
-			Host.RegisterScene("Game", () => standby = T5Scenes.Standby(Stages, out cd));
+			Host.RegisterScene("Game", () => standby = StageScenes.Standby(Stages, out cd));
 			PhotonNetwork.LoadLevel("Game");
 			Frames(1);
 			countdown = cd;

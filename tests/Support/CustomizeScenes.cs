@@ -11,8 +11,8 @@ using static Tests.GameTest;
 
 namespace Tests
 {
-	/// <summary>Pieces of the Customize screen (its lists and their data) for t6's tests.</summary>
-	public static class T6Scenes
+	/// <summary>Pieces of the Customize screen (its lists and their data) for the customize tests.</summary>
+	public static class CustomizeScenes
 	{
 		/// <summary>Sets fields by (name, value) pairs, as a scene file does.</summary>
 		public static T Wire<T>(T target, params object[] fields)

@@ -15,7 +15,7 @@ namespace Tests
 	/// <summary>
 	/// Scene pieces of the title, settings and stats tests.
 	/// </summary>
-	public abstract class T1Scenes : GameTest
+	public abstract class TitleScenes : GameTest
 	{
 		protected Button Battle;
 		protected Transform AvatarRoot;

@@ -25,7 +25,7 @@ namespace Tests
 	/// from a floor grid (rows are z), its blocks, fixed blocks and items, the judge, Standby and Countdown,
 	/// and the Player prefab that Standby places at (1.5, 0, 1.5) facing +x.
 	/// </summary>
-	public class T4Match
+	public class SoloMatch
 	{
 		/// 1 fixed block, 2 block, 0 floor, 102 a bridge (a trigger zone). The player starts in cell (1, 1).
 		public static readonly int[][] Floor =
@@ -51,18 +51,18 @@ namespace Tests
 		public bool Still => Player.GetComponent<Rigidbody>().velocity == Vector3.zero;
 
 		/// Builds the scene and steps until the countdown lets the player play.
-		public static T4Match Play(int[][] floor = null, int blockHp = 1, int items = 0, params ItemSetData[] itemSet)
+		public static SoloMatch Play(int[][] floor = null, int blockHp = 1, int items = 0, params ItemSetData[] itemSet)
 		{
 			var m = Build(floor ?? Floor, blockHp, items, itemSet);
 			Until(() => m.Playing, 400);
 			return m;
 		}
 
-		public static T4Match Build(int[][] floor, int blockHp, int items, params ItemSetData[] itemSet)
+		public static SoloMatch Build(int[][] floor, int blockHp, int items, params ItemSetData[] itemSet)
 		{
 			Config.StageId = 1;
 			Config.DesignId = 0;
-			var m = new T4Match();
+			var m = new SoloMatch();
 			var managers = Managers();
 			Set(managers.GetComponent<EffectManager>(), "_Prefabs", Enumerable.Range(0, 5).Select(i => Prefab("Fx" + i, typeof(EffectParticle), typeof(ParticleSystem))).ToList());
 			Set(managers.GetComponent<SoundManager>(), "_SeList", Enum.GetNames(typeof(SoundManager.Se)).Select(x => AudioClip.Create(x, 44100 * 3, 1, 44100, false)).ToList());

@@ -14,8 +14,8 @@ using UnityGame.Utility;
 
 namespace Tests
 {
-	/// <summary>Scene pieces of the stage, the players and the match end (jobs 12 to 15).</summary>
-	public static class T5Scenes
+	/// <summary>Scene pieces of the stage, the players and the match end.</summary>
+	public static class StageScenes
 	{
 		/// <summary>The stage asset: rows of floor numbers, z from 0 up.</summary>
 		public static DataStage StageData(params int[][] rows)
