@@ -30,7 +30,7 @@ namespace UnityGame.App.Network
         [SerializeField] private GameObject _ContentRanking;
         [SerializeField] private GameObject _ContentLocal;
 
-        private Subject<LobbyEvent> _SteamEvent;
+        private Subject<LobbyEvent> _StreamEvent;
 
         private void Start()
         {
@@ -41,12 +41,11 @@ namespace UnityGame.App.Network
                 .ThrottleFirst(TimeSpan.FromSeconds(0.1f))
                 .Do(_ =>
                 {
-                    var sound = SoundManager.Instance;
-                    sound?.PlaySe(SoundManager.Se.Decide);
+                    SoundManager.Instance?.PlaySe(SoundManager.Se.Decide);
                 })
                 .Subscribe(_ =>
                 {
-                    _SteamEvent.OnNext(LobbyEvent.Leave);
+                    _StreamEvent.OnNext(LobbyEvent.Leave);
                 });
 
             _BtnStart
@@ -63,8 +62,7 @@ namespace UnityGame.App.Network
                     // Buffered so players still receiving the room state also get the fade.
                     RPC(PhotonTargets.AllBuffered, LobbyEvent.Fadeout);
 
-                    var sound = SoundManager.Instance;
-                    sound?.PlaySe(SoundManager.Se.Decide);
+                    SoundManager.Instance?.PlaySe(SoundManager.Se.Decide);
                 });
 
             var disposable = new SingleAssignmentDisposable();
@@ -73,7 +71,7 @@ namespace UnityGame.App.Network
                 .Where(x => (LobbyEvent) x[0] == LobbyEvent.Fadeout)
                 .Subscribe(_ =>
                     {
-                        _SteamEvent.OnNext(LobbyEvent.Fadeout);
+                        _StreamEvent.OnNext(LobbyEvent.Fadeout);
                         FadeManager.Instance.BlackOut(0.5f, () =>
                         {
                             RPC(PhotonTargets.AllBuffered, LobbyEvent.Ready, PhotonUtility.MyID);
@@ -87,7 +85,7 @@ namespace UnityGame.App.Network
                                     disposableTimeout?.Dispose();
                                     disposable?.Dispose();
                                     PhotonNetwork.Disconnect();
-                                    _SteamEvent.OnNext(LobbyEvent.Error);
+                                    _StreamEvent.OnNext(LobbyEvent.Error);
                                     FadeManager.Instance.BlackIn(0.25f);
                                     AdBanner.PreLoad();
                                 })
@@ -130,7 +128,7 @@ namespace UnityGame.App.Network
                 .Where(x => (LobbyEvent) x[0] == LobbyEvent.Start)
                 .Subscribe(_ =>
                 {
-                    _SteamEvent.OnNext(LobbyEvent.Start);
+                    _StreamEvent.OnNext(LobbyEvent.Start);
                     // Stops the master's per-frame Start broadcast and cancels the pending
                     // timeout.
                     disposable?.Dispose();
@@ -140,7 +138,7 @@ namespace UnityGame.App.Network
 
             var isLeave = false;
             // Calling OnStream here creates the subject before any handler above pushes into
-            // _SteamEvent. The first event emitted marks this client as leaving, so a later
+            // _StreamEvent. The first event emitted marks this client as leaving, so a later
             // disconnect no longer re-enables the canvas.
             GetComponent<IObservableEx<LobbyEvent>>().OnStream()
                 .Where(_ => !isLeave)
@@ -164,11 +162,11 @@ namespace UnityGame.App.Network
                 .Subscribe(_ => { startTime = PhotonUtility.Time + _DataLobby.MatchingSec; });
             this.OnPhotonPlayerConnectedAsObservable()
                 .Where(_ => IsMaster)
-                .Where(_ => PlayerCount == 4)
+                .Where(_ => PlayerCount == Define.PlayerMax)
                 .Subscribe(_ => { startTime = PhotonUtility.Time + _DataLobby.ReadySec; });
             this.OnPhotonPlayerConnectedAsObservable()
                 .Where(_ => IsMaster)
-                .Where(_ => PlayerCount != 4)
+                .Where(_ => PlayerCount != Define.PlayerMax)
                 .Subscribe(_ => { startTime = PhotonUtility.Time + _DataLobby.MatchingSec; });
             this.OnPhotonPlayerDisconnectedAsObservable()
                 .Where(_ => IsMaster)
@@ -234,7 +232,7 @@ namespace UnityGame.App.Network
                 .Subscribe(x =>
                 {
                     time = x;
-                    _TextTime.text = x <= _DataLobby.ReadySec && PlayerCount == 4
+                    _TextTime.text = x <= _DataLobby.ReadySec && PlayerCount == Define.PlayerMax
                         ? $"{time / 60}:{time % 60:00}"
                         : string.Empty;
                 });
@@ -243,7 +241,7 @@ namespace UnityGame.App.Network
                 .Where(_ => !isTransition)
                 .Where(_ => IsMaster)
                 .Where(x => x < 0)
-                .Where(_ => PlayerCount == 4)
+                .Where(_ => PlayerCount == Define.PlayerMax)
                 .Subscribe(_ =>
                 {
                     PhotonNetwork.room.IsOpen = false;
@@ -261,7 +259,7 @@ namespace UnityGame.App.Network
                 {
                     // In local mode, leaving stays open until the room is full.
                     _BtnLeave.interactable = x > _DataLobby.ReadySec ||
-                                             PlayerCount != 4;
+                                             PlayerCount != Define.PlayerMax;
                 });
 
             SerializeViewWrite()
@@ -271,8 +269,8 @@ namespace UnityGame.App.Network
                     x.SendNext(Config.DesignId);
                     x.SendNext(startTime);
                     // Write the ready flags in index order after the three header values. The
-                    // reader at 251 expects exactly the same count and order, so both sides must
-                    // have built syncReady with the same length.
+                    // SerializeViewRead reader below expects exactly the same count and order, so
+                    // both sides must have built syncReady with the same length.
                     syncReady.ToList().ForEach(xx => x.SendNext(xx));
                 });
             SerializeViewRead()
@@ -338,7 +336,7 @@ namespace UnityGame.App.Network
         IObservable<LobbyEvent> IObservableEx<LobbyEvent>.OnStream()
         {
             // The subject is created lazily, on whichever caller asks first.
-            return _SteamEvent ?? (_SteamEvent = new Subject<LobbyEvent>());
+            return _StreamEvent ?? (_StreamEvent = new Subject<LobbyEvent>());
         }
     }
 
@@ -415,10 +413,10 @@ namespace UnityGame.App.Network
                     // The field order must match the writer below: player ID, four avatar part
                     // IDs, stamp, experience.
                     playerId = (int) x.ReceiveNext();
-                    avatarData.Ids[0] = (int) x.ReceiveNext();
-                    avatarData.Ids[1] = (int) x.ReceiveNext();
-                    avatarData.Ids[2] = (int) x.ReceiveNext();
-                    avatarData.Ids[3] = (int) x.ReceiveNext();
+                    avatarData.Ids[(int)AvatarParts.Character] = (int) x.ReceiveNext();
+                    avatarData.Ids[(int)AvatarParts.Weapon] = (int) x.ReceiveNext();
+                    avatarData.Ids[(int)AvatarParts.OptionFace] = (int) x.ReceiveNext();
+                    avatarData.Ids[(int)AvatarParts.OptionBody] = (int) x.ReceiveNext();
                     stampIdReq = (int) x.ReceiveNext();
                     exp = (int) x.ReceiveNext();
                     load();
@@ -428,10 +426,10 @@ namespace UnityGame.App.Network
                 .Subscribe(x =>
                 {
                     x.SendNext(playerId);
-                    x.SendNext(avatarData.Ids[0]);
-                    x.SendNext(avatarData.Ids[1]);
-                    x.SendNext(avatarData.Ids[2]);
-                    x.SendNext(avatarData.Ids[3]);
+                    x.SendNext(avatarData.Ids[(int)AvatarParts.Character]);
+                    x.SendNext(avatarData.Ids[(int)AvatarParts.Weapon]);
+                    x.SendNext(avatarData.Ids[(int)AvatarParts.OptionFace]);
+                    x.SendNext(avatarData.Ids[(int)AvatarParts.OptionBody]);
                     // This sends the applied stamp, not the pending request. Others see a change
                     // only after load() has run here.
                     x.SendNext(stampId);
@@ -448,8 +446,8 @@ namespace UnityGame.App.Network
                         load();
                         streamUpdate.OnNext(Unit.Default);
                     });
-                // Unlike the check at 324, this line needs SaveManager.Instance to exist for the
-                // owner.
+                // Unlike the null-checked avatarData load above, this line needs
+                // SaveManager.Instance to exist for the owner.
                 exp = SaveManager.Instance.Game.BattleLog.Exp;
             }
 
