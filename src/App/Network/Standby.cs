@@ -62,7 +62,7 @@ namespace UnityGame.App.Network {
             var disposable = new SingleAssignmentDisposable();
             // A player who leaves before reporting is counted as ready, so the host never waits on
             // them.
-            var sendDisconnectedId = this.OnPhotonPlayerDisconnectedAsObservable()
+            var streamDisconnectedId = this.OnPhotonPlayerDisconnectedAsObservable()
                 .Where(_ => IsMaster)
                 .Select(x => Array.IndexOf(playerList, x.ID) + 1)
                 .Where(id => !syncReady[id - 1]);
@@ -82,7 +82,7 @@ namespace UnityGame.App.Network {
                 .Where(_ => IsMaster)
                 .Where(x => (Event)x[0] == Event.Loaded)
                 .Select(x => (int)x[1])
-                .Merge(sendDisconnectedId)
+                .Merge(streamDisconnectedId)
                 .Subscribe(id => {
                     syncReady[id - 1] = true;
                 });
