@@ -55,8 +55,7 @@ namespace UnityGame.App.Manager
 			if (targetId == 0 || targetId == MyID())
 			{
 				var effectPart = Activate(type, wpos, rot);
-				var effectParticle = effectPart.GetComponent<EffectParticle>();
-				effectParticle.Set(colorId);
+				effectPart.GetComponent<EffectParticle>().Set(colorId);
 			}
 		}
 
@@ -86,11 +85,9 @@ namespace UnityGame.App.Manager
 			if (targetId == 0 || targetId == MyID())
 			{
 				var effectPart = Activate(type, wpos, Quaternion.identity);
-				var effectParticle = effectPart.GetComponent<EffectParticle>();
-				effectParticle.Set(colorId);
+				effectPart.GetComponent<EffectParticle>().Set(colorId);
 
-				var ps = effectPart.GetComponentInChildren<ParticleSystem>();
-				var main = ps.main;
+				var main = effectPart.GetComponentInChildren<ParticleSystem>().main;
 				main.startRotation = rot;
 			}
 
