@@ -21,7 +21,7 @@ namespace UnityGame.Data
         /// Returns the first entry whose CoinLimit covers the coins, and a zero limit matches any
         /// amount, so order matters. With no match Find returns null and reading Class throws.
         /// </summary>
-        public MatchingClass GetMatcingClass(int coin)
+        public MatchingClass GetMatchingClass(int coin)
         {
             return Matching.Find(x => coin <= x.CoinLimit || x.CoinLimit == 0).Class;
         }

@@ -69,7 +69,7 @@ namespace UnityGame.App.Scene
 		{
 				// The matching class is derived from CoinTotal, which a watched video may already
 				// have raised.
-				UnityGame.App.Network.Config.MatchingClass = _DataLobby.GetMatcingClass(SaveManager.Instance.Game.BattleLog.CoinTotal);
+				UnityGame.App.Network.Config.MatchingClass = _DataLobby.GetMatchingClass(SaveManager.Instance.Game.BattleLog.CoinTotal);
 				transition(typeof(Lobby), isRank ? null : new UnityGame.App.Scene.Local.SceneParam(){ConnectType = UnityGame.App.Scene.Local.ConnectType.Both});
 				});
 

@@ -45,7 +45,7 @@ namespace UnityGame.App.Scene
 		{
 			// Set before the change so repeated Battle clicks are dropped by the Where below.
 			isTransition = true;
-			var matching = _DataLobby.GetMatcingClass(SaveManager.Instance.Game.BattleLog.CoinTotal);
+			var matching = _DataLobby.GetMatchingClass(SaveManager.Instance.Game.BattleLog.CoinTotal);
 			UnityGame.App.Network.Config.MatchingClass = matching;
 			SceneManager.Instance.Change(typeof(Lobby).Name, true, "Top", fade);
 		};
