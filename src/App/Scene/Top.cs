@@ -45,8 +45,7 @@ namespace UnityGame.App.Scene
 		{
 			// Set before the change so repeated Battle clicks are dropped by the Where below.
 			isTransition = true;
-			var matching = _DataLobby.GetMatchingClass(SaveManager.Instance.Game.BattleLog.CoinTotal);
-			UnityGame.App.Network.Config.MatchingClass = matching;
+			UnityGame.App.Network.Config.MatchingClass = _DataLobby.GetMatchingClass(SaveManager.Instance.Game.BattleLog.CoinTotal);
 			SceneManager.Instance.Change(typeof(Lobby).Name, true, "Top", fade);
 		};
 
@@ -75,8 +74,7 @@ namespace UnityGame.App.Scene
 			if(string.IsNullOrEmpty(save.Game.PlayerName))
 			{
 				var uiParam = new PopupParam().SetParam(string.Empty);
-				var param = UIManager.Instance.Show(typeof(SettingName).Name, uiParam);
-				param.SetClose(() =>
+				UIManager.Instance.Show(typeof(SettingName).Name, uiParam).SetClose(() =>
 						{
 							save.Game.PlayerName = uiParam.GetParam<string>();
 							save.Save();
