@@ -244,9 +244,9 @@ public class Tutorial : Base
 		var textList = new List<string>();
 		// Reads Tutorial{n}_1, _2, ... until the first missing or empty entry; a group whose first
 		// key is empty gives an empty list.
-		for(var textChupter = 1;; textChupter++)
+		for(var textChapter = 1;; textChapter++)
 		{
-			var text = TextData.Get("Tutorial" + textNo + "_" + textChupter);
+			var text = TextData.Get("Tutorial" + textNo + "_" + textChapter);
 			if(string.IsNullOrEmpty(text))
 			{
 				break;
