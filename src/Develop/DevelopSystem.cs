@@ -327,10 +327,10 @@ namespace UnityGame.Develop
 				}
 
 				// A custom text callback wins. Otherwise the row shows plain OFF/ON.
-				var textureOnOff = it.GetText != null ? it.GetText() : it.Value == 0 ? "OFF" : "ON";
+				var textOnOff = it.GetText != null ? it.GetText() : it.Value == 0 ? "OFF" : "ON";
 
 				// テキスト表示
-				GUI.Label(new Rect(new Vector2(pos.x + 300, pos.y), size), textureOnOff, s);
+				GUI.Label(new Rect(new Vector2(pos.x + 300, pos.y), size), textOnOff, s);
 
 				// タップでOnOff切り替え
 				if (GUI.Button(new Rect(pos, size), it.Name, s))
