@@ -41,10 +41,10 @@ namespace UnityGame.Develop
         void ApplyAvatar()
         {
             var data = new App.AvatarData();
-            data.Ids[0] = _BodyNo;
-            data.Ids[1] = _WeaponNo;
-            data.Ids[2] = _OptionFaceNo;
-            data.Ids[3] = _OptionBodyNo;
+            data.Ids[(int)Data.AvatarParts.Character] = _BodyNo;
+            data.Ids[(int)Data.AvatarParts.Weapon] = _WeaponNo;
+            data.Ids[(int)Data.AvatarParts.OptionFace] = _OptionFaceNo;
+            data.Ids[(int)Data.AvatarParts.OptionBody] = _OptionBodyNo;
             // Reuses the existing presenter so repeated Apply presses do not create duplicate
             // avatars.
             _Avatar = _Avatar ?? new App.Presenter.Avatar(_DataAvatar, _AvatarCanvas, 1);
