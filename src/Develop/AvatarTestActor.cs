@@ -28,11 +28,11 @@ namespace UnityGame.Develop
             var provider = GetComponent<App.Provider>();
             var eft = transform.Find("Effect")?.gameObject;
             // Requires an AvatarTest on a parent, or the subscriptions below fail.
-            var tab = GetComponentInParent<AvatarTest>();
+            var avatarTest = GetComponentInParent<AvatarTest>();
             var dt = Data.DirectionType.Default;
             // The stream starts null, so the first value is skipped until ApplyAvatar publishes
             // data.
-            tab.OnAvatarStream()
+            avatarTest.OnAvatarStream()
                 .Where(x => x != null)
                 .Subscribe(x =>
                 {
@@ -96,7 +96,7 @@ namespace UnityGame.Develop
                         }
                     });
                 });
-            tab.OnShowMuzzleFlashStream()
+            avatarTest.OnShowMuzzleFlashStream()
                 .Where(x => eft != null)
                 .Subscribe(x => eft.SetActive(x));
             // Values outside 0 to 3 keep the Default direction.
