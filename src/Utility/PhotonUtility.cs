@@ -26,13 +26,13 @@ namespace UnityGame.Utility
         /// <summary>
         /// Outside a room this gives 1; an ID not in the room gives 0.
         /// </summary>
-        public static int OwnerID( this int ownwerId )
+        public static int OwnerID( this int ownerId )
         {
             int result = 1;
             if( PhotonNetwork.inRoom )
             {
                 var roomPlayers = PhotonNetwork.playerList.OrderBy( x => x.ID ).ToList();
-                result = roomPlayers.IndexOf( roomPlayers.FirstOrDefault( x => x.ID == ownwerId ) ) + 1;
+                result = roomPlayers.IndexOf( roomPlayers.FirstOrDefault( x => x.ID == ownerId ) ) + 1;
             }
             return result;
         }
