@@ -36,23 +36,23 @@ namespace UnityGame.App.Effect
 		private void Start()
 		{
 			var meshRenderer = GetComponent<MeshRenderer>();
-			var mbp = new MaterialPropertyBlock();
-			mbp.SetTexture("_MainTex", _MainTex.texture);
-			meshRenderer.SetPropertyBlock(mbp);
+			var propertyBlock = new MaterialPropertyBlock();
+			propertyBlock.SetTexture("_MainTex", _MainTex.texture);
+			meshRenderer.SetPropertyBlock(propertyBlock);
 
 			var mesh = new Mesh();
 			mesh.vertices = _MainTex.vertices.Select(x => (Vector3)x).ToArray();
 			mesh.uv = _MainTex.uv;
 			mesh.triangles = _MainTex.triangles.Select(x => (int)x).ToArray();
 
-			var nomalizedPos = new float[mesh.vertices.Length];
+			var normalizedPos = new float[mesh.vertices.Length];
 			var center = new Vector3(0.5f, 0.5f);
 			// Rotates about (0.5,0.5), so vertex positions are expected in 0..1 space for the
 			// rotated y to be a usable band position.
 			var mat = Matrix4x4.TRS(center, Quaternion.Euler(0.0f, 0.0f, _Rotation), Vector3.one) * Matrix4x4.Translate(-center);
 			Enumerable.Range(0, mesh.vertices.Length).ToList().ForEach(i =>
 			{
-				nomalizedPos[i] = Mathf.Clamp01((mat * new Vector4(mesh.vertices[i].x, mesh.vertices[i].y, mesh.vertices[i].z, 1.0f)).y);
+				normalizedPos[i] = Mathf.Clamp01((mat * new Vector4(mesh.vertices[i].x, mesh.vertices[i].y, mesh.vertices[i].z, 1.0f)).y);
 			});
 
 			var uv2 = new Vector2[mesh.vertices.Length];
@@ -63,7 +63,7 @@ namespace UnityGame.App.Effect
 				timer = Mathf.Repeat(timer + Time.deltaTime, 1);
 				Enumerable.Range(0, mesh.vertices.Length).ToList().ForEach(i =>
 				{
-					uv2[i].x = PackToFloat(nomalizedPos[i], _Softness, _Width, _Brightness);
+					uv2[i].x = PackToFloat(normalizedPos[i], _Softness, _Width, _Brightness);
 					uv2[i].y = PackToFloat(timer, _Highlight);
 				});
 				mesh.uv2 = uv2;
