@@ -4,7 +4,7 @@ namespace UnityGame.App
 {
     public class Define
     {
-        public const int AppVerision = 1;
+        public const int AppVersion = 1;
         public const string NetworkVersion = "df1.0.0";
         public const int PlayerMax = 4;
         /// <summary>
