@@ -61,8 +61,7 @@ namespace UnityGame.App
             {
                 case SetType.Myself:
                     {
-                        var game = SaveManager.Instance.Game;
-                        Refresh(game.BattleLog.Exp);
+                        Refresh(SaveManager.Instance.Game.BattleLog.Exp);
                     }
                     break;
 
