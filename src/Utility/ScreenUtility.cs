@@ -48,7 +48,7 @@ namespace UnityGame.Utility
 		/// <summary>
 		/// 今の縦横比 / 基準の縦横比 (縦長の画面で 1 より大きい)
 		/// </summary>
-		public static float ScalingAspect2()
+		public static float InverseScalingAspect()
 		{
 			return Aspect / BaseAspect;
 		}

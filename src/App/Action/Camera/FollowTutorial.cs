@@ -30,7 +30,7 @@ namespace UnityGame.App.Action.Camera
         void Start()
         {
             // 画面比率に合わせてカメラサイズを調整
-            this.GetComponent<UnityEngine.Camera>().orthographicSize *= ScreenUtility.ScalingAspect2();
+            this.GetComponent<UnityEngine.Camera>().orthographicSize *= ScreenUtility.InverseScalingAspect();
             
             // プレイヤー1を注視し続ける
             GameObject.FindWithTag("Player1")
@@ -43,7 +43,7 @@ namespace UnityGame.App.Action.Camera
                     pos.x = Mathf.Clamp(pos.x, _Min.x, _Max.x);
                     // The height scales by the same factor applied to orthographicSize in Start,
                     // so the framing stays consistent across aspect ratios.
-                    pos.y = 25F * ScreenUtility.ScalingAspect2(); // 画面比率に合わせて
+                    pos.y = 25F * ScreenUtility.InverseScalingAspect(); // 画面比率に合わせて
                     pos.z = Mathf.Clamp(pos.z, _Min.z, _Max.z);
                     // This fires once per frame in which Player1's position changed, and never if
                     // no object with that tag exists when Start runs.
