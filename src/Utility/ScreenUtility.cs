@@ -64,7 +64,7 @@ namespace UnityGame.Utility
 		/// <summary>
 		/// ScalingWidth の整数版 (四捨五入)
 		/// </summary>
-		public static int ScalingWidth2(int pixel)
+		public static int ScalingWidthRounded(int pixel)
 		{
 			return Mathf.RoundToInt(ScalingWidth(pixel));
 		}

@@ -39,7 +39,7 @@ namespace UnityGame.App.Presenter
 			if (ScreenUtility.IsVerticallyLong())
 			{
 				// ポートレイトモードの長い端末
-				vector.y += ScreenUtility.ScalingWidth2(68);
+				vector.y += ScreenUtility.ScalingWidthRounded(68);
 			}
 			rectTransform.anchoredPosition = vector;
 

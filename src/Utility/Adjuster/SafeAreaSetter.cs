@@ -9,12 +9,12 @@ namespace UnityGame.Utility.Adjuster
         
         private int SafeAreaMarginHeader
         {
-            get { return ScreenUtility.ScalingWidth2(88); }
+            get { return ScreenUtility.ScalingWidthRounded(88); }
         }
 
         private int SafeAreaMarginFooter
         {
-            get { return ScreenUtility.ScalingWidth2(68); }
+            get { return ScreenUtility.ScalingWidthRounded(68); }
         }
 
         protected virtual void Awake()
