@@ -52,8 +52,7 @@ namespace UnityGame.App.Presenter
 		string _Sorting;
 		DataAvatar _DataAvatar;
 		/// <summary>
-		/// One slot per AvatarParts value, indexed by its int value. Slots 0, 2 and 3 are also read
-		/// by raw index below, so those numbers must keep matching the enum.
+		/// One slot per AvatarParts value, indexed by its int value.
 		/// </summary>
 		AvatarPartsData[] _AvatarPartsData = new AvatarPartsData[4];
 		GameObject _Head;
@@ -219,7 +218,7 @@ namespace UnityGame.App.Presenter
 				.Where(x => x == AvatarParts.Character)
 				.Subscribe(_ =>
 				{
-					var sprite = this._AvatarPartsData[0].PrefabAvatar?.CharacterHead(DirectionType.Default);
+					var sprite = this._AvatarPartsData[(int)AvatarParts.Character].PrefabAvatar?.CharacterHead(DirectionType.Default);
 
 					if (sprite == null) { return; }
 
@@ -248,7 +247,7 @@ namespace UnityGame.App.Presenter
 					// Hands
 					Enumerable.Range(0, this._Hands.Length).ToList().ForEach(idx =>
 					{
-						var sprite = AvatarUtil.GetHandSprite(this._AvatarPartsData[0].PrefabAvatar, this._AvatarPartsData[3].PrefabAvatar, idx);
+						var sprite = AvatarUtil.GetHandSprite(this._AvatarPartsData[(int)AvatarParts.Character].PrefabAvatar, this._AvatarPartsData[(int)AvatarParts.OptionBody].PrefabAvatar, idx);
 
 						if (sprite == null) { return; }
 
@@ -276,15 +275,15 @@ namespace UnityGame.App.Presenter
 							this._Hands[idx].transform.localPosition = offset * this._Scaling;
 						}
 
-						// Hand1 and Hand2 are AvatarKind values 1 and 2, hence 1 + idx.
-						var rotation = AvatarUtil.GetRotation(this.WeaponData, DirectionType.Default, AvatarParts.Character, (AvatarKind)(1 + idx)); // Hand1_(1) Hand2_(2)
+						// Hand1 and Hand2 are consecutive AvatarKind values, hence Hand1 + idx.
+						var rotation = AvatarUtil.GetRotation(this.WeaponData, DirectionType.Default, AvatarParts.Character, (AvatarKind)((int)AvatarKind.Hand1 + idx)); // Hand1_(1) Hand2_(2)
 						this._Hands[idx].transform.localRotation = Quaternion.Euler(0.0f, 0.0f, rotation);
 					});
 
 					// Legs
 					Enumerable.Range(0, this._Legs.Length).ToList().ForEach(idx =>
 					{
-						var sprite = AvatarUtil.GetLegSprite(this._AvatarPartsData[0].PrefabAvatar, this._AvatarPartsData[3].PrefabAvatar, idx);
+						var sprite = AvatarUtil.GetLegSprite(this._AvatarPartsData[(int)AvatarParts.Character].PrefabAvatar, this._AvatarPartsData[(int)AvatarParts.OptionBody].PrefabAvatar, idx);
 
 						if (sprite == null) { return; }
 
@@ -371,21 +370,21 @@ namespace UnityGame.App.Presenter
 							this.OptionFace.GetSpriteRenderer().sprite = sprite;
 						}
 
-						var num = this.OptionFaceData.Parameters
+						var addPartsCount = this.OptionFaceData.Parameters
 							.Count(x => x.ParameterType == ParameterType.AddParts);
 
-						if(num > 0)
+						if(addPartsCount > 0)
 						{
 							// When the face has AddParts parameters, one hidden extra object is
 							// appended. The count check stops it being appended again each time
 							// OptionFace is re-emitted.
-							if(this._AvatarPartsData[2].Objects.Count != num + 1)
+							if(this._AvatarPartsData[(int)AvatarParts.OptionFace].Objects.Count != addPartsCount + 1)
 							{
 								var go = create(null, UnityGame.Data.Sort.Type.BackMost);
 								go.name = "AddedOptionFace";
 								go.SetActive(false);
 
-								this._AvatarPartsData[2].Objects.Add(go);
+								this._AvatarPartsData[(int)AvatarParts.OptionFace].Objects.Add(go);
 							}
 						}
 					}
