@@ -38,9 +38,7 @@ namespace UnityGame.App.Presenter
 		/// <summary> 起動時 </summary>
 		private void Start ()
 		{
-			var game = SaveManager.Instance.Game;
-
-			var saveAvatar = game.Avatar;
+			var saveAvatar = SaveManager.Instance.Game.Avatar;
 
 			// For OptionFace a No 0 entry is placed first so the list always offers an empty
 			// choice.
@@ -163,7 +161,7 @@ namespace UnityGame.App.Presenter
 				{
 					isShow = true;
 				})
-				.Where(_ => (bool)selecting)
+				.Where(_ => selecting)
 				.Subscribe(_ =>
 				{
 					// 前回選択してたキャラを挿入
@@ -174,7 +172,7 @@ namespace UnityGame.App.Presenter
 			// 非表示になった
 			this._Parent.ObserveEveryValueChanged(x => x.gameObject.activeInHierarchy)
 				.Where(x => !x)
-				.Where(_ => (bool)selecting)
+				.Where(_ => selecting)
 				.Where(_ => isShow)
 				.Subscribe(_ =>
 				{
@@ -185,7 +183,7 @@ namespace UnityGame.App.Presenter
 			// コイン変動時
 			SaveManager.Instance.StreamCoin
 				.Where(_ => _Parent.gameObject.activeInHierarchy)
-				.Where(_ => (bool)selecting)
+				.Where(_ => selecting)
 				.Subscribe(_ =>
 				{
                     // Coin changes can alter whether the selection is affordable, so the button is
@@ -196,7 +194,7 @@ namespace UnityGame.App.Presenter
 
 			Observable
 				.ReturnUnit().DelayFrame(1).Take(1)
-				.Where(_ => (bool)selecting)
+				.Where(_ => selecting)
 				.Subscribe(_ =>
 				{
 					stream.OnNext(selecting);
