@@ -60,9 +60,8 @@ namespace UnityGame.App.Presenter
 		/// <summary> 装備中チェック </summary>
 		protected override bool IsEquipped()
 		{
-			var game = SaveManager.Instance.Game;
 			// The save holds one equipped No per part, indexed by the AvatarParts value.
-			return game.Avatar.Ids[(int)this.AvatarData.AvatarParts] == this.AvatarData.No;
+			return SaveManager.Instance.Game.Avatar.Ids[(int)this.AvatarData.AvatarParts] == this.AvatarData.No;
 		}
 
 		/// <summary> リリースしているか </summary>
