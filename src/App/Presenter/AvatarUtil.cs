@@ -109,10 +109,9 @@ namespace UnityGame.App.Presenter
 		public static float GetRotation(AvatarAsset body, AvatarAsset data, DirectionType dt, int dataIndex)
 		{
 			float rotOrigin = GetAvatarParameter(body, ParameterType.Rotation, data.AvatarParts, data, dt, dataIndex)?.ValueF ?? 0;
-			float rot = rotOrigin + (data.Parameters.Where(x => x.ParameterType == ParameterType.Rotation)
+			return rotOrigin + (data.Parameters.Where(x => x.ParameterType == ParameterType.Rotation)
 			                             .Where(x => x.Direction == dt)
 			                             .Where(x => x.AvatarParts == data.AvatarParts).FirstOrDefault()?.ValueF ?? 0);
-			return rot;
 		}
 
 		public static float GetRotation(AvatarAsset weapon, DirectionType dt, AvatarParts ap, AvatarKind ak)
@@ -145,10 +144,9 @@ namespace UnityGame.App.Presenter
 			if (data == null) return;
 			if (data.Any(x => x.ParameterType == ParameterType.Reference))
 			{
-				var query = data.Where(x => x.ParameterType == ParameterType.Reference);
 				// ToList snapshots the references, because AddRange changes data while it is being
 				// iterated.
-				query.ToList().ForEach(y =>
+				data.Where(x => x.ParameterType == ParameterType.Reference).ToList().ForEach(y =>
 				{
 					var selfdata = org.AvatarData.Where(x => x.AvatarParts == ap).Where(x => x.No == y.No).Select(x => x.DeepCopy().Parameters)
 					                  .FirstOrDefault();
