@@ -62,8 +62,7 @@ namespace UnityGame.App.Presenter
 				// that final child at the end.
 				go.transform.SetSiblingIndex(_Parent.childCount - 2);
 			}
-			var presenter = go.GetComponent<T>();
-			return presenter;
+			return go.GetComponent<T>();
 		}
 
 		protected void UpdateDecideButton(ReleaseData data, int no, int selectedNo)
