@@ -27,10 +27,10 @@ namespace UnityGame.App.Presenter
 			}
 
 			// Height: 1136 を基準に位置を調整
-			var score = ScreenUtility.GetDensity() * _Offset;
+			var scaledOffset = ScreenUtility.GetDensity() * _Offset;
 			var position = ScreenUtility.IsVerticallyLong()
-				? 640f / Screen.width * score
-				: 1136f / Screen.height * score;
+				? 640f / Screen.width * scaledOffset
+				: 1136f / Screen.height * scaledOffset;
 
 			var rectTransform = gameObject.GetRectTransform();
 			var vector = rectTransform.anchoredPosition;
