@@ -57,8 +57,8 @@ namespace UnityGame.App.Presenter
 			lobbyController.OnStreamUpdate().Subscribe(x =>
 			{
 				// Owner IDs start at 1, so they are shifted to the zero-based slot index.
-				var nextIndex = x.ID.OwnerID() - 1;
-				if (nextIndex < 0 || nextIndex != _Index)
+				var slotIndex = x.ID.OwnerID() - 1;
+				if (slotIndex < 0 || slotIndex != _Index)
 				{
 					return;
 				}
@@ -69,17 +69,16 @@ namespace UnityGame.App.Presenter
 					lobbyPlayer.transform.SetPositionZ(0);
 				}
 				// Players sorted by ID are assumed to line up with slot indexes.
-				_TextName.text = PhotonNetwork.playerList.OrderBy(y => y.ID).ToList()[nextIndex].NickName;
+				_TextName.text = PhotonNetwork.playerList.OrderBy(y => y.ID).ToList()[slotIndex].NickName;
 
 				// The stamp is only re-animated when its ID changes, not on every update.
 				if (stampId != x.StampID)
 				{
 					stampId = x.StampID;
-					var release = _DataStamp.StampData.Where(xx => xx.No == stampId).FirstOrDefault();
-					if (release != null)
+					var stampData = _DataStamp.StampData.Where(xx => xx.No == stampId).FirstOrDefault();
+					if (stampData != null)
 					{
-						var go = Resources.Load<GameObject>(string.Format("Stamp/{0}", release.No));
-						var stamp = go.GetComponent<PrefabAvatar>();
+						var stamp = Resources.Load<GameObject>(string.Format("Stamp/{0}", stampData.No)).GetComponent<PrefabAvatar>();
 						_StampRoot.SetActive(true);
 						// Effects left by the previous stamp are removed before the new one is
 						// shown.
