@@ -107,7 +107,7 @@ namespace UnityGame.Core.UI
 			_UI = obj.FindEx("Root");
 			_CanvasGroup = _UI.GetComponent<CanvasGroup>();
 
-			// CanvasScallerはなくてもよい
+			// CanvasScalerはなくてもよい
 			var canvasScaler = obj.GetComponent<CanvasScaler>();
 			canvasScaler = canvasScaler ?? obj.GetComponentInParent<CanvasScaler>();
 			if (canvasScaler)
