@@ -21,18 +21,18 @@ namespace UnityGame.Core.UI
 		{
 			base.Start();
 
-			var item = content.GetComponentsInChildren<ScrollItem>().ToList();
+			var items = content.GetComponentsInChildren<ScrollItem>().ToList();
 			var isDrag = false;
 			var selectIndex = 0;
 			// A click target of -1 means no pending jump; the item flagged FirstCursor, if any, is
 			// jumped to on the first frames.
-			var clickIndex = item.FindIndex(x => x.FirstCursor);
+			var clickIndex = items.FindIndex(x => x.FirstCursor);
 
 			var layout = GetComponentInChildren<HorizontalLayoutGroup>();
 			// One snap step is item width plus spacing, taken from the first item; all items are
 			// assumed to share it, and an empty carousel fails here.
-			var width = item.FirstOrDefault().GetComponent<RectTransform>().sizeDelta.x + layout.spacing;
-			var sideScaling = item.FirstOrDefault().SideScaling;
+			var width = items.FirstOrDefault().GetComponent<RectTransform>().sizeDelta.x + layout.spacing;
+			var sideScaling = items.FirstOrDefault().SideScaling;
 			var arrowR = transform.Find("Arrow/Right")?.gameObject;
 			var arrowL = transform.Find("Arrow/Left")?.gameObject;
 
@@ -57,7 +57,7 @@ namespace UnityGame.Core.UI
 
 							selectIndex = index;
 							clickIndex = -1;
-							item[selectIndex].Selecting();
+							items[selectIndex].Selecting();
 						}
 						// 影響を受ける
 						else
@@ -72,7 +72,7 @@ namespace UnityGame.Core.UI
 
 				// Clamps to the first and last slot and kills velocity so elastic overshoot cannot
 				// carry past the ends.
-				var max = -(item.Count - 1) * width;
+				var max = -(items.Count - 1) * width;
 				if (pos >= 0f)
 				{
 					pos = 0f;
@@ -89,12 +89,12 @@ namespace UnityGame.Core.UI
 				// The left arrow also needs the settled selection past zero, so it stays hidden
 				// while a jump back to the first item is still easing.
 				arrowL?.SetActive(index > 0 && selectIndex > 0);
-				arrowR?.SetActive(index < item.Count - 1);
+				arrowR?.SetActive(index < items.Count - 1);
 			});
 
-			item.ForEach(x =>
+			items.ForEach(x =>
 			{
-				var i = item.IndexOf(x);
+				var i = items.IndexOf(x);
 				var p = -width * i;
 				x.GetComponent<Button>().OnClickAsObservable().Where(_ => selectIndex != i).Subscribe(_ =>
 				{
@@ -107,9 +107,9 @@ namespace UnityGame.Core.UI
 
 				// Each item shrinks linearly with distance. Example: sideScaling 0.2 gives scale
 				// 0.8 one step away and 0.6 two steps away, with no lower bound.
-				content.ObserveEveryValueChanged(y => y.anchoredPosition.x).Subscribe(y =>
+				content.ObserveEveryValueChanged(y => y.anchoredPosition.x).Subscribe(posX =>
 				{
-					var scale = 1f - Mathf.Abs(p - y) / width * sideScaling;
+					var scale = 1f - Mathf.Abs(p - posX) / width * sideScaling;
 					x.transform.localScale = Vector3.one * scale;
 				});
 			});
@@ -134,15 +134,14 @@ namespace UnityGame.Core.UI
 				var canvasScaler = GetComponentInParent<CanvasScaler>();
 				// The handle size compares the reference screen width with that width plus all
 				// items, so more items give a smaller handle.
-				bar.size = canvasScaler.referenceResolution.x / (canvasScaler.referenceResolution.x + item.Count * width + (item.Count - 1) * layout.spacing);
+				bar.size = canvasScaler.referenceResolution.x / (canvasScaler.referenceResolution.x + items.Count * width + (items.Count - 1) * layout.spacing);
 
 				this.LateUpdateAsObservable().Subscribe(_ => 
 				{
-					float contentWid = (item.Count - 1) * width;
+					float scrollRange = (items.Count - 1) * width;
 					// Maps 0 to the last slot's offset onto 0 to 1; with one item the range is
 					// zero wide.
-					float size = Mathf.InverseLerp(0f, contentWid, Mathf.Abs(content.anchoredPosition.x));
-					bar.value = size;
+					bar.value = Mathf.InverseLerp(0f, scrollRange, Mathf.Abs(content.anchoredPosition.x));
 				});
 			}
 		}
