@@ -64,7 +64,7 @@ namespace UnityGame.Data
         /// </summary>
         public static bool IsSuddenDeath(FloorNo v)
         {
-            switch ((FloorNo)v)
+            switch (v)
             {
                 case FloorNo.Normal:
                 case FloorNo.Block:
