@@ -84,10 +84,10 @@ namespace UnityGame.App.Action
             else
             {
                 // オブジェクトをエンジンのフォルダから探して
-                GameObject settingObj = Resources.Load<GameObject>(name);
+                GameObject prefab = Resources.Load<GameObject>(name);
                 
                 // 生成
-                obj = UnityEngine.Object.Instantiate(settingObj, pos, rot);
+                obj = UnityEngine.Object.Instantiate(prefab, pos, rot);
             }
 
             // 無ければ
