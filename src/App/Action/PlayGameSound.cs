@@ -11,13 +11,13 @@ namespace UnityGame.App.Action
             // Design ids other than 0 to 2 keep the default battle track.
             switch (Network.Config.DesignId)
             {
-                case 0:
+                case (int)StageDesign.Grass:
                     bgm = SoundManager.Bgm.Battle;
                     break;
-                case 1:
+                case (int)StageDesign.Snow:
                     bgm = SoundManager.Bgm.Battle2;
                     break;
-                case 2:
+                case (int)StageDesign.Night:
                     bgm = SoundManager.Bgm.Battle3;
                     break;
             }
