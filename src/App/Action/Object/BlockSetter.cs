@@ -43,15 +43,15 @@ namespace UnityGame.App.Action.Object
                 .ToList()
                 .ForEach(y =>
                 {
-                    // Rows map to Z and columns to X, and a cell value of 2 marks a block.
+                    // Rows map to Z and columns to X, and a Block cell marks a block.
                     Enumerable.Range(0, data.Floor.Value[y].Value.Count)
-                        .Where(x => data.Floor.Value[y].Value[x] == 2)
+                        .Where(x => data.Floor.Value[y].Value[x] == (int)FloorData.FloorNo.Block)
                         .ToList()
                         .ForEach(x =>
                         {
                             // Blocks are sorted by viewID so that every client assigns the same
                             // block to the same cell. There must be at least as many child blocks
-                            // as cells with value 2.
+                            // as Block cells.
                             blocks[index++].Activate(new Vector3(x, 0, y));
                         });
                 });
