@@ -34,20 +34,20 @@ namespace UnityGame.App.Action.Object
                 y.Value.ForEach(x => d.Value.Add(x));
                 Floor.Value.Add(d);
             });
-            var dic = new Dictionary<int, GameObject>();
+            var gimmickPrefabs = new Dictionary<int, GameObject>();
             // Floor rows are z and columns are x. Cell values of 100 or more name a gimmick prefab
             // under Resources/Gimmick.
             System.Linq.Enumerable.Range(0, data.Floor.Value.Count).ToList().ForEach(y =>
             {
-                Enumerable.Range(0, data.Floor.Value[y].Value.Count).Where(x => data.Floor.Value[y].Value[x] >= 100).ToList().ForEach(x =>
+                Enumerable.Range(0, data.Floor.Value[y].Value.Count).Where(x => data.Floor.Value[y].Value[x] >= (int)FloorData.FloorNo.Gimmick).ToList().ForEach(x =>
                 {
                     var key = data.Floor.Value[y].Value[x];
                     // Each prefab is loaded once and reused for every cell with the same value.
-                    if (!dic.ContainsKey(key))
+                    if (!gimmickPrefabs.ContainsKey(key))
                     {
-                        dic.Add(key, Resources.Load<GameObject>(string.Format("Gimmick/{0}", key)));
+                        gimmickPrefabs.Add(key, Resources.Load<GameObject>(string.Format("Gimmick/{0}", key)));
                     }
-                    Instantiate(dic[key], new Vector3(x, 0, y), Quaternion.identity, transform);
+                    Instantiate(gimmickPrefabs[key], new Vector3(x, 0, y), Quaternion.identity, transform);
                 });
             });
         }
