@@ -41,8 +41,8 @@ namespace UnityGame.App.Action.Object
             base.Awake();
 
             // 配置済みのブロック一覧
-            var block = GameObject.FindGameObjectWithTag("Block");
-            var blocks = block.GetComponentsInChildren<Block>().Select(x => x.GetComponent<PhotonView>()).ToList();
+            var blockRoot = GameObject.FindGameObjectWithTag("Block");
+            var blocks = blockRoot.GetComponentsInChildren<Block>().Select(x => x.GetComponent<PhotonView>()).ToList();
 
             ReceiveRPCAsObservable()
                 .Where(x => (ItemEvent)x[0] == ItemEvent.Setup)
