@@ -47,7 +47,7 @@ namespace UnityGame.App.Action.Object
             // 回転中かどうか
             var isRot = false;
             // ゲーム開始からの経過秒
-            var _time = this.UpdateAsObservable()
+            var elapsed = this.UpdateAsObservable()
                 .Where(_ => startTime >= 0.0f) // ゲーム開始フラグ済み
                 .Select(_ => PhotonUtility.Time - startTime) // ゲーム開始時間
                 .Where(x => x >= 0);
@@ -56,7 +56,7 @@ namespace UnityGame.App.Action.Object
             var colls = _Root.GetComponentsInChildren<Collider>().ToList();
             // 橋の画像
             var sr = _Root.GetComponentInChildren<SpriteRenderer>();
-            _time.Subscribe(x =>
+            elapsed.Subscribe(x =>
             {
                 // The cycle index flips parity every IntervalSec, e.g. x = 7.3 gives floor(1.46) =
                 // 1, odd, so turn; x = 10.0 gives 2, even, so turn back. isRot makes each turn
@@ -107,7 +107,7 @@ namespace UnityGame.App.Action.Object
             };
             // 崩落済みかどうか
             var isBreak = false;
-            _time.Where(_ => !isBreak)
+            elapsed.Where(_ => !isBreak)
                 .Where(_ =>
                 {
                     // Collapses only when all four orthogonal neighbours are invalid; a single
