@@ -60,12 +60,12 @@ namespace UnityGame.App.Action.Object
             var data = _DataStage.StageData.FirstOrDefault(x => x.No == Config.StageId);
 
             var floorNum = data.Floor.Value.Sum(x => x.Value.Count(y => FloorData.IsSuddenDeath((FloorData.FloorNo)y)));
-            var set = new System.Collections.Generic.List<SetData>
+            var cursors = new System.Collections.Generic.List<SetData>
             {
                 new SetData
                 {
                     // The two cursors start at opposite corners and move in step. Each ring
-                    // shrinks by set.Count, because both walk interleaved rings.
+                    // shrinks by cursors.Count, because both walk interleaved rings.
                     X = 0,Z=0,Rno=0,MinX=0,MinZ=1,MaxX=data.StageBasic.W-1,MaxZ=data.StageBasic.H
                 },
                 new SetData
@@ -90,7 +90,7 @@ namespace UnityGame.App.Action.Object
                             {
                                 d.Rno++;
                                 d.X++;
-                                d.MinX+= set.Count;
+                                d.MinX+= cursors.Count;
                             }
                             else
                             {
@@ -102,7 +102,7 @@ namespace UnityGame.App.Action.Object
                             {
                                 d.Rno++;
                                 d.Z--;
-                                d.MaxZ-= set.Count;
+                                d.MaxZ-= cursors.Count;
                             }
                             else
                             {
@@ -115,7 +115,7 @@ namespace UnityGame.App.Action.Object
                             {
                                 d.Rno++;
                                 d.X--;
-                                d.MaxX-= set.Count;
+                                d.MaxX-= cursors.Count;
                             }
                             else
                             {
@@ -128,7 +128,7 @@ namespace UnityGame.App.Action.Object
                             {
                                 d.Rno = 0;
                                 d.Z++;
-                                d.MinZ+= set.Count;
+                                d.MinZ+= cursors.Count;
                             }
                             else
                             {
@@ -143,13 +143,13 @@ namespace UnityGame.App.Action.Object
                     }
                 }
             };
-            set.ForEach(d => next.Invoke(d, true));
+            cursors.ForEach(d => next.Invoke(d, true));
             // Example: 60 seconds for 40 cells with 2 cursors gives 3 seconds per tick, and each
             // tick places up to 2 blocks.
-            var interval = allTime / floorNum * set.Count;
+            var interval = allTime / floorNum * cursors.Count;
             while (floorNum > 0)
             {
-                set.ForEach(d =>
+                cursors.ForEach(d =>
                 {
                     // floorNum is checked again here, so the second cursor cannot place more
                     // blocks than the count allows.
