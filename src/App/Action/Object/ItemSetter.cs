@@ -68,21 +68,21 @@ namespace UnityGame.App.Action.Object
                     }
                 });
             }
-            // Example: 30 blocks gives skullNum 15 and starNum 10, so skulls are hidden at half
+            // Example: 30 blocks gives skullThreshold 15 and starThreshold 10, so skulls are hidden at half
             // the blocks and the star at a third.
-            var max = data.Floor.GetBlockNum();
-            if (max == 0)
+            var blockCount = data.Floor.GetBlockNum();
+            if (blockCount == 0)
             {
-                max = blocks.Count;
+                blockCount = blocks.Count;
             }
-            var skullNum = max / 2;
-            var starNum = max/3;
-            // Runs only when the count of live blocks changes; max then tracks that count rather
+            var skullThreshold = blockCount / 2;
+            var starThreshold = blockCount/3;
+            // Runs only when the count of live blocks changes; blockCount then tracks that count rather
             // than the initial total.
-            this.UpdateAsObservable().Where(_ => !PhotonNetwork.inRoom || PhotonNetwork.isMasterClient).Select(_ => blocks.Count(x => x.IsActivated)).Where(x => max != x).Subscribe(x =>
+            this.UpdateAsObservable().Where(_ => !PhotonNetwork.inRoom || PhotonNetwork.isMasterClient).Select(_ => blocks.Count(x => x.IsActivated)).Where(x => blockCount != x).Subscribe(x =>
             {
-                max = x;
-                if (max <= starNum)
+                blockCount = x;
+                if (blockCount <= starThreshold)
                 {
                     var items = GetComponentsInChildren<Item>();
                     // Only one unplaced star is hidden per change; later changes pick up any
@@ -101,7 +101,7 @@ namespace UnityGame.App.Action.Object
                         }
                     }
                 }
-                if (max <= skullNum)
+                if (blockCount <= skullThreshold)
                 {
                     var items = GetComponentsInChildren<Item>();
                     var skulls = items.Where(y => y.ItemType == ItemType.Skull && y.BlockViewID == -1).ToList();
