@@ -71,10 +71,10 @@ namespace UnityGame.App.Action.Player {
 				.Where(x => (EventId)x[0] == EventId.Avatar)
 				.Subscribe(x => {
 					id = (int)x[1];
-					avatarData.Ids[0] = (int)x[2];
-					avatarData.Ids[1] = (int)x[3];
-					avatarData.Ids[2] = (int)x[4];
-					avatarData.Ids[3] = (int)x[5];
+					avatarData.Ids[(int)AvatarParts.Character] = (int)x[2];
+					avatarData.Ids[(int)AvatarParts.Weapon] = (int)x[3];
+					avatarData.Ids[(int)AvatarParts.OptionFace] = (int)x[4];
+					avatarData.Ids[(int)AvatarParts.OptionBody] = (int)x[5];
 					load();
 				});
 			this.OnDestroyAsObservable()
@@ -207,7 +207,7 @@ namespace UnityGame.App.Action.Player {
 			var saveData = SaveManager.Instance.Game;
 			if (IsMine) {
 				// Buffered, so players who join later still receive this avatar and ID.
-				RPC(PhotonTargets.AllBuffered, EventId.Avatar, ID, saveData.Avatar.Ids[0], saveData.Avatar.Ids[1], saveData.Avatar.Ids[2], saveData.Avatar.Ids[3]);
+				RPC(PhotonTargets.AllBuffered, EventId.Avatar, ID, saveData.Avatar.Ids[(int)AvatarParts.Character], saveData.Avatar.Ids[(int)AvatarParts.Weapon], saveData.Avatar.Ids[(int)AvatarParts.OptionFace], saveData.Avatar.Ids[(int)AvatarParts.OptionBody]);
 			}
 
 			// 座標同期処理.
