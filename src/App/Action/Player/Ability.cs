@@ -46,7 +46,7 @@ namespace UnityGame.App.Action.Player {
 				else if (_IsSkull.Value) {
 					return _DataAbility.Skull.Speed;
 				}
-				return _ItemValue[0];
+				return _ItemValue[(int)ItemType.MoveUp];
 			}
 		}
 
@@ -63,7 +63,7 @@ namespace UnityGame.App.Action.Player {
 				if (_IsStar.Value) {
 					return _DataAbility.AbilityPowerup.FirstOrDefault(x => x.Type == ItemType.ShellLifeUp).Max;
 				}
-				return _ItemValue[1];
+				return _ItemValue[(int)ItemType.ShellLifeUp];
 			}
 		}
 
@@ -72,7 +72,7 @@ namespace UnityGame.App.Action.Player {
 				if (_IsStar.Value) {
 					return _DataAbility.AbilityPowerup.FirstOrDefault(x => x.Type == ItemType.ShellNumUp).Max;
 				}
-				return _ItemValue[2];
+				return _ItemValue[(int)ItemType.ShellNumUp];
 			}
 		}
 
@@ -81,7 +81,7 @@ namespace UnityGame.App.Action.Player {
 				if (_IsStar.Value) {
 					return (int)_DataAbility.AbilityPowerup.FirstOrDefault(x => x.Type == ItemType.AttackUp).Max;
 				}
-				return (int)_ItemValue[3];
+				return (int)_ItemValue[(int)ItemType.AttackUp];
 			}
 		}
 
@@ -164,15 +164,15 @@ namespace UnityGame.App.Action.Player {
 			if (data == null) {
 				return;
 			}
-			var temp = _ItemData.FirstOrDefault(x => x.Type == itemType);
-			if (temp == null) {
+			var collected = _ItemData.FirstOrDefault(x => x.Type == itemType);
+			if (collected == null) {
 				_ItemValue[(int)itemType] = data.Init;
 			}
 			else {
 				// The stat grows by Add per pickup and is capped at Max; when Add is negative it
 				// falls and Max acts as the floor. With Init 3, Add 0.5, Max 5 and three pickups,
 				// the result is 4.5.
-				_ItemValue[(int)itemType] = data.Add > 0 ? Mathf.Min(data.Init + (data.Add * temp.Num), data.Max) : Mathf.Max(data.Init + (data.Add * temp.Num), data.Max);
+				_ItemValue[(int)itemType] = data.Add > 0 ? Mathf.Min(data.Init + (data.Add * collected.Num), data.Max) : Mathf.Max(data.Init + (data.Add * collected.Num), data.Max);
 				if (itemType == ItemType.VitalUp) {
 					// Only VitalUp also raises vitality, and only once a pickup has been counted,
 					// not during the initial seeding.
@@ -188,9 +188,9 @@ namespace UnityGame.App.Action.Player {
 		public Param2<int, int> GetHudData (ItemType itemType)
 		{
 			var num = 0;
-			var temp = _ItemData.FirstOrDefault(x => x.Type == itemType);
-			if (temp != null) {
-				num = temp.Num;
+			var collected = _ItemData.FirstOrDefault(x => x.Type == itemType);
+			if (collected != null) {
+				num = collected.Num;
 			}
 			return new Param2<int, int>(
 				num,
