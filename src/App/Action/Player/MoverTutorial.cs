@@ -156,25 +156,25 @@ namespace UnityGame.App.Action.Player
 			// 上
 			GetComponent<IObservableSwipeUp>()
 				?.OnSwipeUp()
-				.Where(_ => isMove[0])
+				.Where(_ => isMove[(int)TutorialMove.Up])
 				.Subscribe(_ => key = new Vector3(0.0f, 0.0f, 1.0f));
 
 			// 下
 			GetComponent<IObservableSwipeDown>()
 				?.OnSwipeDown()
-				.Where(_ => isMove[1])
+				.Where(_ => isMove[(int)TutorialMove.Down])
 				.Subscribe(_ => key = new Vector3(0.0f, 0.0f, -1.0f));
 
 			// 右
 			GetComponent<IObservableSwipeRight>()
 				?.OnSwipeRight()
-				.Where(_ => isMove[2])
+				.Where(_ => isMove[(int)TutorialMove.Right])
 				.Subscribe(_ => key = new Vector3(1.0f, 0.0f, 0.0f));
 
 			// 左
 			GetComponent<IObservableSwipeLeft>()
 				?.OnSwipeLeft()
-				.Where(_ => isMove[3])
+				.Where(_ => isMove[(int)TutorialMove.Left])
 				.Subscribe(_ => key = new Vector3(-1.0f, 0.0f, 0.0f));
 
 			// Unlike the main mover this also publishes zero and stops the body itself, since no
