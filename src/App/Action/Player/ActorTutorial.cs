@@ -102,7 +102,7 @@ namespace UnityGame.App.Action.Player
                                                     out viewportPos
                                                 );
                                 // プレイヤーの頭付近に表示
-                                _PlayerInfo.transform.localPosition = (Vector2)( viewportPos + new Vector2( 0f, 70 ) );
+                                _PlayerInfo.transform.localPosition = viewportPos + new Vector2( 0f, 70 );
                             }
                         );
             }
@@ -158,14 +158,14 @@ namespace UnityGame.App.Action.Player
             else
             {
                 // ヒットマーカー
-                var attacker_ = param.Attacker.position + param.Attacker.rotation * new Vector3( 0f, 0f, -0.3f );
+                var pos = param.Attacker.position + param.Attacker.rotation * new Vector3( 0f, 0f, -0.3f );
                 // The marker is placed 0.3 units behind the attacker along its own facing.
-                var obj = App.Manager.EffectManager.Instance.Activate( Manager.EffectType.PlayerHit, attacker_, Quaternion.identity );
-                var particle = obj.GetComponentInChildren<ParticleSystem>();
+                var effect = App.Manager.EffectManager.Instance.Activate( Manager.EffectType.PlayerHit, pos, Quaternion.identity );
+                var particle = effect.GetComponentInChildren<ParticleSystem>();
                 var main = particle.main;
                 // Converts degrees to radians for the particle start rotation, adding 270 degrees
                 // to the attacker's yaw; a yaw of 90 gives 360 degrees, about 6.28 radians.
-                main.startRotation = 0.017453292f * ( param.Attacker.rotation.eulerAngles.y + 270f );
+                main.startRotation = Mathf.Deg2Rad * ( param.Attacker.rotation.eulerAngles.y + 270f );
             }
 
             // メータをセット
