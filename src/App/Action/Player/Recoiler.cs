@@ -60,9 +60,9 @@ namespace UnityGame.App.Action.Player
                         Select(x => new Vector3(-x.Offset.x, 0, x.Offset.y)).
                         DefaultIfEmpty(Vector3.zero).
                         First();
-                    var each = CalcOffset(provider.Avatar, DirectionType.Side);
-                    each.x *= -1;
-                    offsets[3] += each;
+                    var sideOffset = CalcOffset(provider.Avatar, DirectionType.Side);
+                    sideOffset.x *= -1;
+                    offsets[3] += sideOffset;
 
                     // Scaling is applied before the avatar z shift, so the shift itself is not
                     // scaled.
@@ -91,7 +91,7 @@ namespace UnityGame.App.Action.Player
                     LeanTween.rotateLocal(weapon, new Vector3(0, 0, angle), 0.2f);
                     // Converts degrees to radians; the extra 270 degrees lines the side particles
                     // up with the facing.
-                    mainParticle.startRotation = 0.0174532924f * (provider.Rotation.eulerAngles.y + 270.0f);
+                    mainParticle.startRotation = Mathf.Deg2Rad * (provider.Rotation.eulerAngles.y + 270.0f);
 
                     // Direction 0 shows no flash; 1 uses the front effect and 2 and 3 the side
                     // effect at that direction's offset.
