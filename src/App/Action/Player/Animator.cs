@@ -217,13 +217,13 @@ namespace UnityGame.App.Action.Player
                     avatar.Weapon.transform.localRotation = Quaternion.Euler(0F, 0F, rotationZ);
                 }
 
-                var parameter = avatar.BodyData;
+                var bodyData = avatar.BodyData;
                 avatar.Hands.Select(x => x == null ? null : x.gameObject.GetSpriteRenderer()).Where(x => x).ToList().ForEach(x =>
                 {
                     var i = avatar.Hands.ToList().IndexOf(x.gameObject);
                     spriteSetting(x, HandSettings[i, index], AvatarUtil.GetHandSprite(avatar.BodySprites, avatar.OptionBodySprites, i));
 
-                    var pos = AvatarUtil.GetHandOffset(parameter, avatar.WeaponData, dt, i);
+                    var pos = AvatarUtil.GetHandOffset(bodyData, avatar.WeaponData, dt, i);
                     if(pos != null)
                     {
                         var offset = pos.Offset;
@@ -246,24 +246,24 @@ namespace UnityGame.App.Action.Player
                 {
                     var optionFaceSR = avatar.OptionFace.GetSpriteRenderer();
                     var target = avatar.OptionFaceData;
-                    var sprite = avatar.OptionFaceSprites;
+                    var faceSprites = avatar.OptionFaceSprites;
 
-                    int index2 = 0;
+                    int optionFaceIndex = 0;
                     // All four pieces are needed. If any is missing, the face accessory keeps its
                     // previous pose.
-                    if (optionFaceSR != null && parameter != null && target != null && sprite != null)
+                    if (optionFaceSR != null && bodyData != null && target != null && faceSprites != null)
                     {
-                        var avatarKind2 = parameter.Parameters
+                        var avatarKind2 = bodyData.Parameters
                             .Where(x => x.ParameterType == ParameterType.SpriteChange)
                             .Where(x => x.Direction == dt)
                             .Where(x => x.AvatarParts == target.AvatarParts)
                             .Select(x => x.AvatarKind)
                             .DefaultIfEmpty(avatarKind)
                             .First();
-                        spriteSetting(optionFaceSR, OptionSettings[index], sprite.OptionFace(dt));
+                        spriteSetting(optionFaceSR, OptionSettings[index], faceSprites.OptionFace(dt));
                         offsetExtention(optionFaceSR,target, dt, 0);
 
-                        var param = AvatarUtil.GetAvatarParameter(parameter, ParameterType.SortingOrder, AvatarParts.OptionFace, target, dt, index2);
+                        var param = AvatarUtil.GetAvatarParameter(bodyData, ParameterType.SortingOrder, AvatarParts.OptionFace, target, dt, optionFaceIndex);
                         // Sort order comes from the body data first, then the accessory's own data
                         // for this direction and index 0. If neither has one, it uses HeadF when
                         // facing forward and HeadB otherwise.
@@ -273,30 +273,30 @@ namespace UnityGame.App.Action.Player
                                 : target.Parameters
                                 .Where(x => x.ParameterType == ParameterType.SortingOrder)
                                 .Where(x => x.Direction == dt)
-                                .Where(x => x.Index == index2)
+                                .Where(x => x.Index == optionFaceIndex)
                                 .Select(x => x.SortingType)
                                 .DefaultIfEmpty(dt == DirectionType.Forward ? Sort.Type.HeadF : Sort.Type.HeadB)
                                 .First());
 
-                        avatar.OptionFace.transform.localScale = AvatarUtil.GetScale(parameter, target, dt, index2) * avatar.Scaling;
+                        avatar.OptionFace.transform.localScale = AvatarUtil.GetScale(bodyData, target, dt, optionFaceIndex) * avatar.Scaling;
 
-                        var rotationZ = AvatarUtil.GetRotation(parameter, target, dt, index2);
+                        var rotationZ = AvatarUtil.GetRotation(bodyData, target, dt, optionFaceIndex);
                         // Same sign rule as the weapon: positive only when facing right.
                         avatar.OptionFace.transform.localRotation = Quaternion.Euler(0F, 0F, rotationZ * (dt == DirectionType.Side && index != 3 ? 1 : -1));
 
                         if (target.Parameters.Any(x => x.ParameterType == ParameterType.AddParts))
                         {
-                            var param3 = target.Parameters.FirstOrDefault(x => x.ParameterType == ParameterType.AddParts && x.Direction == dt);
+                            var addParts = target.Parameters.FirstOrDefault(x => x.ParameterType == ParameterType.AddParts && x.Direction == dt);
                             // OptionFace2 shows only if the accessory has an AddParts entry for
                             // the current direction. It borrows the sprite, pose and offset of
                             // that entry's SourceDirection.
-                            avatar.OptionFace2.SetActive(param3 != null);
+                            avatar.OptionFace2.SetActive(addParts != null);
 
-                            if (param3 != null)
+                            if (addParts != null)
                             {
-                                avatar.OptionFace2.GetSpriteRenderer().sprite = sprite.OptionFace(param3.SourceDirection);
-                                spriteSetting(avatar.OptionFace2.GetSpriteRenderer(), OptionSettings[(int)param3.SourceDirection], sprite.OptionFace(param3.SourceDirection));
-                                offsetExtention(avatar.OptionFace2.GetSpriteRenderer(), target, param3.SourceDirection, 0);
+                                avatar.OptionFace2.GetSpriteRenderer().sprite = faceSprites.OptionFace(addParts.SourceDirection);
+                                spriteSetting(avatar.OptionFace2.GetSpriteRenderer(), OptionSettings[(int)addParts.SourceDirection], faceSprites.OptionFace(addParts.SourceDirection));
+                                offsetExtention(avatar.OptionFace2.GetSpriteRenderer(), target, addParts.SourceDirection, 0);
                             }
                         }
                     }
