@@ -47,10 +47,9 @@ namespace UnityGame.App.Action.Player
                 {
                     time = Time.time;
 
-                    Vector3 wep = provider.Avatar.Weapon.transform.position;
                     // Unlike Shooter, the spawn offset is rotated with the piece and taken from
                     // the weapon position.
-                    Vector3 position = wep + provider.Rotation * new Vector3(0, 0.3f, 0.2f);
+                    Vector3 position = provider.Avatar.Weapon.transform.position + provider.Rotation * new Vector3(0, 0.3f, 0.2f);
 
                     Instantiate("Shell", position, provider.Rotation, go =>
                     {
