@@ -77,22 +77,22 @@ namespace UnityGame.App.Action.Presenter
             int nY = Mathf.FloorToInt(transform.position.z);
 
             // 周囲を見渡す
-            bool[] ck = CheckOffset.
+            bool[] neighbours = CheckOffset.
                 Select(x => IsCliff(floor.GetNo(nX + x.x, nY + x.y))).
                 ToArray();
 
             // その状態から合致するスプライトを探す
-            int check = CheckFlag.ToList().FindIndex(x => IsCheck(x, ck));
+            int row = CheckFlag.ToList().FindIndex(x => IsMatch(x, neighbours));
 
             // 崖に合わせて設定する
             SpriteRenderer renderer = GetComponent<SpriteRenderer>();
             // A neighbour combination with no matching row, such as none or three cliffs, leaves
             // the sprite unchanged.
-            if (check >= 0)
+            if (row >= 0)
             {
                 // _Sprites needs one entry per row and each Design list one sprite per design id.
-                renderer.sprite = _Sprites[check].Design[Config.DesignId];
-                renderer.flipX = Flips[check];
+                renderer.sprite = _Sprites[row].Design[Config.DesignId];
+                renderer.flipX = Flips[row];
             }
         }
 
@@ -111,7 +111,7 @@ namespace UnityGame.App.Action.Presenter
         }
 
         // ブロックチェック
-        bool IsCheck(bool[] ary, bool[] ck) =>
-            !Enumerable.Range(0, ary.Length).Any(x => ary[x] != ck[x]);
+        bool IsMatch(bool[] row, bool[] neighbours) =>
+            !Enumerable.Range(0, row.Length).Any(x => row[x] != neighbours[x]);
     }
 }
