@@ -70,20 +70,20 @@ namespace UnityGame.App.Action.Camera
                             Vector3 dir = pos - x;
                             
                             // 自分の位置
-                            Vector3 temp = transform.position;
+                            Vector3 newPos = transform.position;
                             
                             // 位置を取得して
-                            temp.x = Mathf.Clamp(temp.x + dir.x, data.CameraRange.Min.x, data.CameraRange.Max.x);
+                            newPos.x = Mathf.Clamp(newPos.x + dir.x, data.CameraRange.Min.x, data.CameraRange.Max.x);
                             // Only the plane moves; the height stays wherever the camera already
                             // was.
-                            temp.y = transform.position.y;
+                            newPos.y = transform.position.y;
                             // The drag start point is not updated during a drag, so each frame
                             // adds the full offset from the start point rather than the per-frame
                             // change.
-                            temp.z = Mathf.Clamp(temp.z + dir.z, data.CameraRange.Min.z, data.CameraRange.Max.z);
+                            newPos.z = Mathf.Clamp(newPos.z + dir.z, data.CameraRange.Min.z, data.CameraRange.Max.z);
 
                             // 更新
-                            transform.position = temp;
+                            transform.position = newPos;
                         });
                 });
         }
