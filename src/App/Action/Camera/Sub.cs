@@ -39,9 +39,8 @@ namespace UnityGame.App.Action.Camera
             transform.SetPositionZ(data.SubCamera.Pos.z);
             
             // カメラサイズを設定
-            UnityEngine.Camera cambera = GetComponent<UnityEngine.Camera>();
             // The orthographic size is replaced, not scaled by aspect as in FollowTutorial.
-            cambera.orthographicSize = data.SubCamera.Size;
+            GetComponent<UnityEngine.Camera>().orthographicSize = data.SubCamera.Size;
         }
     }
 }
