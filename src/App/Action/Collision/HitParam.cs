@@ -11,13 +11,13 @@ namespace UnityGame.App.Action.Collision
         // -------- 変数 --- //
         // ================= //
 
-        public HitParam(int id, int damage, Transform trans = null)
+        public HitParam(int id, int damage, Transform attacker = null)
         {
             // The attacker transform is optional and stays local; it is dropped in the object[]
             // conversion.
             ID       = id;
             Damage   = damage;
-            Attacker = trans;
+            Attacker = attacker;
         }
 
         // ================= //
