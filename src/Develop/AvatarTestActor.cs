@@ -69,11 +69,11 @@ namespace UnityGame.Develop
                                 posList[2] = targetList.Where(z => z.Direction == Data.DirectionType.Side).Select(z => new Vector3(z.Offset.x, z.Offset.y + adjust)).DefaultIfEmpty().First();
                                 posList[2] += (Vector3)App.Presenter.AvatarUtil.CalcOffset(provider.Avatar.BodyData, provider.Avatar.WeaponData, Data.DirectionType.Side, App.AvatarKind.Default);
                                 posList[3] = targetList.Where(z => z.Direction == Data.DirectionType.Side).Select(z => new Vector3(-z.Offset.x, z.Offset.y + adjust)).DefaultIfEmpty().First();
-                                var add3 = App.Presenter.AvatarUtil.CalcOffset(provider.Avatar.BodyData, provider.Avatar.WeaponData, Data.DirectionType.Side, App.AvatarKind.Default);
+                                var sideOffset = App.Presenter.AvatarUtil.CalcOffset(provider.Avatar.BodyData, provider.Avatar.WeaponData, Data.DirectionType.Side, App.AvatarKind.Default);
                                 // Index 3 mirrors the side offset horizontally, so both its terms
                                 // have x negated.
-                                add3.x *= -1;
-                                posList[3] += (Vector3)add3;
+                                sideOffset.x *= -1;
+                                posList[3] += (Vector3)sideOffset;
                                 // The offset is scaled like the avatar; _DirIndex outside 0 to 3
                                 // throws.
                                 eft.transform.localPosition = (posList[_DirIndex] * _Scaling);
