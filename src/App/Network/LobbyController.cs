@@ -67,10 +67,15 @@ namespace UnityGame.App.Network
 
             var disposable = new SingleAssignmentDisposable();
             IDisposable disposableTimeout = null;
+            // The array is sized again from the player count when the fade starts, one flag per
+            // player in the room then. Only Ready RPCs carrying an ID from 1 to that count are
+            // recorded, because of the filter below.
+            var syncReady = new bool[PlayerCount];
             ReceiveRPCAsObservable()
                 .Where(x => (LobbyEvent) x[0] == LobbyEvent.Fadeout)
                 .Subscribe(_ =>
                     {
+                        syncReady = new bool[PlayerCount];
                         _StreamEvent.OnNext(LobbyEvent.Fadeout);
                         FadeManager.Instance.BlackOut(0.5f, () =>
                         {
@@ -101,13 +106,6 @@ namespace UnityGame.App.Network
                     }
                 );
 
-            // The array is sized again from the player count when the fade starts, one flag per
-            // player in the room then. Only Ready RPCs carrying an ID from 1 to that count are
-            // recorded, because of the filter below.
-            var syncReady = new bool[PlayerCount];
-            ReceiveRPCAsObservable()
-                .Where(x => (LobbyEvent) x[0] == LobbyEvent.Fadeout)
-                .Subscribe(_ => { syncReady = new bool[PlayerCount]; });
             disposable.Disposable = this.UpdateAsObservable()
                 .Where(_ => IsMaster)
                 .Subscribe(_ =>
